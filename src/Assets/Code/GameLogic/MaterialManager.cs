@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Assets.Code.GameLogic
+{
+    public class MaterialManager : AutoSerializedAsset<MaterialManager>
+    {
+        public List<DS_SkinnedDecals> WoundPrefabs;
+    }
+}

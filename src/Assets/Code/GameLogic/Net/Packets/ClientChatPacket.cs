@@ -1,0 +1,42 @@
+using System.Text;
+using NORTERIX;
+using System.Net.Sockets;
+using UnityEngine;
+using Assets.Code.GameLogic.Things;
+
+namespace Assets.Code.GameLogic.Net.Packets
+{
+    public class ClientChatPacket : PacketForServer
+    {
+        public string s;
+
+        public ClientChatPacket() { }
+        protected override int GetOpCode()
+        {
+            return 45;
+        }
+
+        protected override void enSerialize(ByteStream bytestream)
+        {
+            bytestream.AddString(s);
+        }
+
+        protected override void deSerialize(ByteStream bytestream)
+        {
+            s = bytestream.GetString();
+        }
+
+        public override void Execute(Client client)
+        {
+            if (client != null)
+            {
+                RunOnUnity.RunFrame(() =>
+                {
+                    if (client.Fish != null)
+                        client.Fish.SayMessage(s);
+                });
+            }
+        }
+
+    }
+}

@@ -1,0 +1,73 @@
+namespace Assets.Code.GameLogic.Net.Packets
+{
+    using NORTERIX;
+    using System.Collections;
+    using UnityEngine;
+
+    public class MyStatePacket : PacketForPlayer
+    {
+        public int entitiyId;
+
+        public bool RigidControll;
+        public bool Stunned;
+
+        public Vector3 Velocity;
+
+        public MyStatePacket()
+        {
+        }
+
+        protected override int GetOpCode()
+        {
+            return 40;
+        }
+
+        protected override void enSerialize(ByteStream bytestream)
+        {
+            bytestream.AddShort(entitiyId);
+
+            bytestream.AddPosition6B(Velocity, 50);
+
+            bytestream.AddBitArray(new BitArray(new bool[]
+            {
+                RigidControll,
+                Stunned
+            }));
+        }
+
+        protected override void deSerialize(ByteStream bytestream)
+        {
+            entitiyId = bytestream.GetShort();
+
+            Velocity = bytestream.GetPosition6B(50);
+
+            var boolean = bytestream.GetBitArray();
+            RigidControll = boolean[0];
+            Stunned = boolean[1];
+        }
+
+        public override void Execute()
+        {
+            RunOnUnity.RunFrame(() =>
+            {
+                if (PlayerController.Instance != null)
+                {
+                    var entity = PlayerController.Instance.CurrentLivingEntity;
+                    if (entity != null && entity.ID == entitiyId)
+                    {
+                        entity.RigidControll = RigidControll;
+                        if (!entity.Dead)
+                        {
+                            entity.Interpolator.enabled = RigidControll;
+
+                            RunOnUnity.RunFixed(() =>
+                            {
+                                entity.rigidbody.velocity = Velocity;
+                            });
+                        }
+                    }
+                }
+            });
+        }
+    }
+}

@@ -1,0 +1,69 @@
+namespace Assets.Code.GameLogic.Net.Packets
+{
+    using NORTERIX;
+    using Maps;
+    using Things.Actions;
+    using System;
+
+    public class ThingActionPacket : PacketForPlayer
+    {
+        public int id;
+
+        public ThingAction.Type a;
+
+        public bool start;
+
+        public ActiveThing t;
+
+        public ThingActionPacket()
+        {
+        }
+
+        public ThingActionPacket(LivingEntity thing, ThingAction.Type a, bool start)
+        {
+            t = thing;
+            id = thing.ID;
+            this.a = a;
+            this.start = start;
+        }
+
+        protected override int GetOpCode()
+        {
+            return 24;
+        }
+
+        protected override void enSerialize(ByteStream bytestream)
+        {
+            bytestream.AddShort(id);
+            bytestream.AddByte((int)a);
+            bytestream.AddByte((start ? 1 : 0));
+        }
+
+        protected override void deSerialize(ByteStream bytestream)
+        {
+            id = bytestream.GetShort();
+            a = (ThingAction.Type)bytestream.GetByte();
+            start = bytestream.GetByte() == 1;
+        }
+
+        public override void Execute()
+        {
+            RunOnUnity.RunFrame(() =>
+           {
+               if (Map.Instance == null)
+               {
+                   return;
+               }
+
+               LivingEntity livingEntity = Map.Instance.Things[id] as LivingEntity;
+               if (livingEntity == null)
+               {
+                   Map.Instance.NETRequestThing(id);
+                   return;
+               }
+
+               livingEntity.Cast(a, start);
+           });
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using Assets.Code.GameLogic.Things.Foods.Other;
+using System;
+using UnityEngine;
+using Random = UnityEngine.Random;
+
+namespace Assets.Code.GameLogic.Things.SpecialFishes
+{
+    public class Browurag : Predator
+    {
+
+    }
+}

@@ -1,0 +1,11 @@
+using Assets.Code.GameLogic.UI.Settings;
+using System;
+using UnityEngine;
+using Random = UnityEngine.Random;
+
+namespace Assets.Code.GameLogic.Things.SpecialFishes
+{
+    public class Catfish : Predator
+    {
+    }
+}

@@ -1,0 +1,10 @@
+using Assets.Code.GameLogic.Things.Foods.Other;
+using System;
+using Random = UnityEngine.Random;
+
+namespace Assets.Code.GameLogic.Things.SpecialFishes
+{
+    public class Dragonfish : Predator
+    {
+    }
+}

@@ -1,0 +1,19 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty component with no behaviour of its own.
+/// </summary>
+public class EarlyAccessNote : MonoBehaviour
+{
+
+    void Start ()
+    {
+    
+    }
+
+    void Update ()
+    {
+    
+    }
+	
+}

@@ -1,0 +1,7 @@
+using Assets.Code.Things;
+
+// ReSharper disable once CheckNamespace
+public class Fruit : Food
+{
+
+}

@@ -1,0 +1,38 @@
+using Assets.Code.GameLogic.Net;
+using UnityEngine;
+using Assets.Code.GameLogic.Net.Packets;
+using Assets.Code.Generic;
+using Assets.Code.GameLogic.UI.Settings;
+using Assets.Code.Maps;
+using Assets.Code.Libaries.Generic;
+using Code.Core.Libaries;
+using Code.Core.Client.Extensions.Packets;
+using Code.Core.Server.Scripts_Server.Scripts.Generic;
+using Code.Core.Client.Extensions.Getters;
+using Code.Core.Client.Extensions.UI;
+using Assets.Code.Spawning;
+using Assets.Code.UI;
+using Assets.Code.UI.Dialogues.Chat;
+
+
+/// <summary>
+/// Moves the local player into spectator mode by opening the playtime menu and killing the current
+/// fish.
+/// </summary>
+public class SpectateButton : MonoBehaviour
+{
+    public static bool IsSpectating = true;
+
+    void CLick()
+    {
+        IsSpectating = true;
+        Assets.Code.UI.PlaytimeMenu.Instance.Turn(true);
+
+        if (Assets.Code.PlayerController.Instance != null)
+        {
+            // The damage of 1e9 is meant to exceed any health value, and the entity is passed as
+            // its own damage source.
+            Assets.Code.PlayerController.Instance.CurrentLivingEntity.TakeDamage(1e9f, Assets.Code.PlayerController.Instance.CurrentLivingEntity);
+        }
+    }
+}
