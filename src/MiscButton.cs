@@ -1,4 +1,3 @@
-using Assets.Code.GameLogic.MultiPlayer;
 using Assets.Code.GameLogic.Net;
 using Assets.Code.GameLogic.UI.Server;
 using Assets.Code.Generic;

@@ -1,34 +1,19 @@
 using Assets.Code;
-using Assets.Code.UI.Dialogues.Chat;
-using Assets.Code.Assets;
-using Assets.Code.Assets.GameLogic.True_Damage_Code.Damaging.Conditionals;
-using Assets.Code.Collectables.Drops;
-using Assets.Code.DataStructures.Drawing;
-using Assets.Code.GameLogic.Config;
 using Assets.Code.Generic;
-using Assets.Code.GameLogic.Things.Collectables;
 using Assets.Code.Libaries.Generic;
-using Assets.Code.GameLogic.Live_Entities;
 using Assets.Code.Maps;
-using Assets.Code.Osom.CollisionDetection.CollisionTesting;
-using Assets.Code.GameLogic.Rendering;
-using Assets.Code.Spawning;
-using Assets.Code.GameLogic.Statistic;
-using Assets.Code.Text;
 using Assets.Code.UI;
 using Assets.Code.GameLogic.UI;
 using Assets.Code.GameLogic.UI.Settings;
-using Code.Core.Client.UI.Scripts;
 using UnityEngine;
 using System.Timers;
-using tk2dSprite = tk2dSlicedSprite;
 
 /// <summary>
 /// Shows the active ability's cooldown as a bar and its hot key.
 /// </summary>
 public class MyActive : MonoBehaviour
 {
-    public tk2dSprite slided;
+    public tk2dSlicedSprite slided;
     public Code.Core.Client.UI.Scripts.Icon icon;
     public tk2dTextMesh HotKey;
     Vector2 maxTile;

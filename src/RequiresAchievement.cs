@@ -1,4 +1,3 @@
-using Assets.Code.GameLogic.Files.WriteReadUnit;
 using Steamworks;
 using UnityEngine;
 

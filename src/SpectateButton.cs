@@ -5,14 +5,7 @@ using Assets.Code.Generic;
 using Assets.Code.GameLogic.UI.Settings;
 using Assets.Code.Maps;
 using Assets.Code.Libaries.Generic;
-using Code.Core.Libaries;
-using Code.Core.Client.Extensions.Packets;
-using Code.Core.Server.Scripts_Server.Scripts.Generic;
-using Code.Core.Client.Extensions.Getters;
-using Code.Core.Client.Extensions.UI;
-using Assets.Code.Spawning;
 using Assets.Code.UI;
-using Assets.Code.UI.Dialogues.Chat;
 
 
 /// <summary>

@@ -38,7 +38,9 @@ namespace Assets.Code
 			SeekingFood,
 			Killing,
 			Idle,
-			FindingNest
+			FindingNest,
+			Scared,
+			Swimming
 		}
 
 		protected Animation Animation;

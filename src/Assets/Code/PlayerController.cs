@@ -1,10 +1,7 @@
 using Assets.Code.GameLogic;
-using Assets.Code.GameLogic.Files;
-using Assets.Code.GameLogic.Files.WriteReadUnit;
 using Assets.Code.GameLogic.Net;
 using Assets.Code.GameLogic.Net.Packets;
 using Assets.Code.GameLogic.Things.Actions;
-using Assets.Code.GameLogic.Things.Actions.Other;
 using Assets.Code.GameLogic.UI.Settings;
 using Assets.Code.Generic;
 using Assets.Code.Libaries;
@@ -12,7 +9,6 @@ using Assets.Code.Maps;
 using Assets.Code.Things;
 using Assets.Code.UI;
 using Assets.Code.UI.Settings;
-using DecalSystem;
 using System;
 using System.Linq;
 using UnityEngine;
@@ -81,7 +77,7 @@ namespace Assets.Code
             // Behind and above the fish; this offset is scaled by Scroll each frame.
             defaultBackCamera = Vector3.back + Vector3.up;
 
-            defaultFrontCamera = +Vector3.forward * 3f;
+            defaultFrontCamera = Vector3.forward * 3f;
 
 
             SpectateButton.IsSpectating = false;

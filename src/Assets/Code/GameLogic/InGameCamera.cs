@@ -1,6 +1,8 @@
+using Assets.Code.GameLogic.UI.Server;
 using Assets.Code.Generic;
 using Assets.Code.Maps;
 using UnityEngine;
+using Settings = Assets.Code.GameLogic.UI.Settings;
 
 // ReSharper disable once CheckNamespace
 namespace Assets.Code.GameLogic

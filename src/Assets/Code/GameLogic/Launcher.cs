@@ -7,6 +7,7 @@ using Assets.Code.Libaries.Generic;
 using Assets.Code.Maps;
 using Assets.Code.UI;
 using UnityEngine;
+using Settings = Assets.Code.GameLogic.UI.Settings;
 using AudioListener = UnityEngine.AudioListener;
 using AudioSettings = UnityEngine.AudioSettings;
 using Component = UnityEngine.Component;
@@ -59,7 +60,7 @@ namespace Assets.Code.GameLogic
                 Settings.Graphics.Quality = 3;
                 Settings.Graphics.Set(Settings.Graphics.Setting.BLOOM,1f);
                 Settings.Graphics.Set(Settings.Graphics.Setting.OCCULUSION,1f);
-                Settings.Controls.Instance.Set(Settings.Controls.Setting.Action2,KeyCode.E);
+                Code.UI.Settings.Controls.Instance.Set(Code.UI.Settings.Controls.Setting.Action2,KeyCode.E);
                 PlayerPrefs.Save();
             }
 

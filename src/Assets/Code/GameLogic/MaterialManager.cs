@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Edelweiss.DecalSystem;
 using UnityEngine;
 
 namespace Assets.Code.GameLogic

@@ -134,7 +134,7 @@ namespace Assets.Code.Maps
 
                 // Spawns with Mode None are kept in every game mode. Any other mode is kept only
                 // when it matches the current one.
-                if (spawn.Mode != SpawnMode.None && spawn.Mode != JsonMonoSingleton<Gameplay, Gameplay.B, Gameplay.S, Gameplay.I, Gameplay.F>.Instance.GameMode)
+                if (spawn.Mode != Gameplay.Mode.None && spawn.Mode != JsonMonoSingleton<Gameplay, Gameplay.B, Gameplay.S, Gameplay.I, Gameplay.F>.Instance.GameMode)
                 {
                     continue;
                 }

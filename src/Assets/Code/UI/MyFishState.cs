@@ -1,37 +1,26 @@
-using Assets.Code.GameLogic.Things.Abstract;
 using Assets.Code.GameLogic.Things.Referencing;
 using Assets.Code.Generic;
 using Assets.Code.GameLogic.Net;
 using Assets.Code.GameLogic.Net.Packets;
 
-using Assets.Code.GameLogic.Rendering;
-using Assets.Code.GameLogic.Sound;
 
-using Assets.Code.GameLogic.Live_Entities;
-using Assets.Code.GameLogic.Live_Entities.Behaviors;
 using Assets.Code.Libaries.Generic;
 using Assets.Code.GameLogic;
 using Assets.Code.Maps;
-using Assets.Code.Text.Large;
 using Assets.Code.GameLogic.UI.Extensions;
-using Assets.Code.GameLogic.Things.Collectables.Items;
-using Assets.Code.Spawning;
 using Assets.Code.GameLogic.UI;
 using UnityEngine;
 using Assets.Code.UI.Settings;
-using Assets.Code.UI.Dialogues.Chat;
 using tk2dSprite = tk2dSlicedSprite;
 using UnityEngine.SceneManagement;
 using Assets.Code.Scenarios.Tutorial;
 using Assets.Code.UI.Extensions;
-using SimpleJSON;
 using Assets.Code.GameLogic.UI;
 
 using Assets.Code.Libaries.Generic;
 using Assets.Code.GameLogic.UI.Settings;
 using Assets.Code.GameLogic;
 using Assets.Code.GameLogic.UI.Extensions;
-using Code.Core.Server.Scripts_Server.Scripts.Generic;
 using UnityEngine;
 
 using Gameplay = Assets.Code.Libaries.Generic.JsonMonoSingleton<Assets.Code.GameLogic.UI.Settings.Gameplay, Assets.Code.GameLogic.UI.Settings.Gameplay.B, Assets.Code.GameLogic.UI.Settings.Gameplay.S, Assets.Code.GameLogic.UI.Settings.Gameplay.I, Assets.Code.GameLogic.UI.Settings.Gameplay.F>;

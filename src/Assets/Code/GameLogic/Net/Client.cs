@@ -4,7 +4,6 @@ using System.Net.Sockets;
 using System.Net;
 using UnityEngine;
 using System;
-using NORTERIX.DataHandlers;
 using Steamworks;
 using Assets.Code.GameLogic.Things;
 using Assets.Code.GameLogic.Net.Packets;

@@ -1,4 +1,3 @@
-using Assets.Code.GameLogic.Maps.Thing.ActiveThings.Entity;
 using Assets.Code.GameLogic.Net.Packets;
 using Assets.Code.GameLogic.Things;
 using Assets.Code.GameLogic.UI.Dialogues;

@@ -302,7 +302,7 @@ namespace Assets.Code.GameLogic.Things
 				if (TargetToEat != null)
 				{
 					// Kids difficulty: about a 2% chance each call to give up the chase.
-					if (Gameplay.Instance.Difficulty == Difficulty.Kids && UnityEngine.Random.Range(0,100) > 97)
+					if (Gameplay.Instance.Difficulty == Gameplay.Difficult.Kids && UnityEngine.Random.Range(0,100) > 97)
 					{
 						TargetToEat = null;
 						return;

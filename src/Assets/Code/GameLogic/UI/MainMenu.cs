@@ -1,7 +1,6 @@
 using UnityEngine;
 using tk2dSprite = tk2dSlicedSprite;
 using tk2dUIScrollableArea = tk2dUIRuntimeTextAreaClipping;
-using Assets.Code.GameLogic.Things.Collectables.Items;
 using Assets.Code.UI;
 
 namespace Assets.Code.GameLogic.UI

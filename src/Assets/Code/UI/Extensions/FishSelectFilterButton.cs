@@ -9,7 +9,6 @@ namespace Assets.Code.UI.Extensions
     using Assets.Code.Generic;
     using Assets.Code.Maps;
     using Assets.Code.Things;
-    using Assets.Code.Things.Guards;
     using global::Code.Core.Client.UI.Scripts;
     using UnityEngine;
 

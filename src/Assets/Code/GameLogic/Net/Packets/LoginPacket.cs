@@ -6,10 +6,8 @@ namespace Assets.Code.GameLogic.Net.Packets
     using System;
     using System.Collections.Generic;
     using UI.Dialogues;
-    using UI.Loading;
     using UI.Server;
     using UI.Settings;
-    using UI.Tutorials;
     using UnityEngine;
     using UnityEngine.SceneManagement;
 
@@ -73,7 +71,7 @@ namespace Assets.Code.GameLogic.Net.Packets
 
                 if (pResult == EBeginAuthSessionResult.k_EBeginAuthSessionResultOK)
                 {
-                    EUserHasLicenseForAppResult Result = SteamGameServer.UserHasLicenseForApp(client.SteamID, AppId_t.FeedAndGrowFish);
+                    EUserHasLicenseForAppResult Result = SteamGameServer.UserHasLicenseForApp(client.SteamID, Steamworks.SteamUtils.GetAppID());
                     Error = Result.ToString();
 
                     if (Result == EUserHasLicenseForAppResult.k_EUserHasLicenseResultHasLicense)

@@ -4,8 +4,6 @@ namespace Assets.Code.GameLogic.Net.Packets
     using Steamworks;
     using System;
     using System.Collections;
-    using UI.Loading;
-    using UI.MPMenu;
     using UnityEngine;
 
     public class LoginResponsePacket : PacketForPlayer

@@ -2,7 +2,7 @@ namespace Assets.Code.GameLogic.Net.Packets
 {
     using NORTERIX;
     using UI.Settings;
-    using Maps;
+    using Code.Maps;
 
     public class ServerChatPacket : PacketForPlayer
     {

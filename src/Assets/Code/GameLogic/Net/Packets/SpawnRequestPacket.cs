@@ -3,10 +3,9 @@ namespace Assets.Code.GameLogic.Net.Packets
     using Libaries.Generic;
     using NORTERIX;
     using UI.Settings;
-    using Maps;
+    using Code.Maps;
     using Things.Referencing;
     using System;
-    using UI.Tutorials;
     using UnityEngine;
 
     public class SpawnRequestPacket : PacketForServer

@@ -1,7 +1,7 @@
 namespace Assets.Code.GameLogic.Net.Packets
 {
     using NORTERIX;
-    using Maps;
+    using Code.Maps;
     using System;
 
     public class ThingDestroyPacket : PacketForPlayer

@@ -42,16 +42,16 @@ namespace Assets.Code.GameLogic.Net.Packets
             // running on the calling thread.
             RunOnUnity.RunFrame(() =>
             {
-                if (Maps.Map.Instance == null)
+                if (Code.Maps.Map.Instance == null)
                 {
                     throw new Exception("Map not existing");
                 }
-                ActiveThing th = (Maps.Map.Instance.Things[id] as ActiveThing);
+                ActiveThing th = (Code.Maps.Map.Instance.Things[id] as ActiveThing);
                 // Unknown id or not an ActiveThing: request it from the server and drop this scale
                 // value.
                 if (th == null)
                 {
-                    Maps.Map.Instance.NETRequestThing(id);
+                    Code.Maps.Map.Instance.NETRequestThing(id);
                     return;
                 }
                 th.Scale = scale;

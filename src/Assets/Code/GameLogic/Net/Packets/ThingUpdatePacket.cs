@@ -1,6 +1,5 @@
 using NORTERIX;
 using UnityEngine;
-using Assets.Code.GameLogic.Maps.Thing.ActiveThings.Entity;
 using Assets.Code.Maps;
 using System.Collections;
 

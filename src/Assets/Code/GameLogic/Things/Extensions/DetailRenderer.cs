@@ -1,5 +1,4 @@
 using Assets.Code.GameLogic.UI.Settings;
-using Assets.Code.Logic;
 using UnityEngine;
 
 namespace Assets.Code.GameLogic.Things.Extensions

@@ -1,5 +1,4 @@
 using Assets.Code.GameLogic.Things.Foods;
-using EZObjectPools;
 using UnityEngine;
 
 namespace Assets.Code.GameLogic.Things.Referencing

@@ -1,4 +1,3 @@
-using Assets.Code.GameLogic.Things.Foods.Other;
 using System;
 using Random = UnityEngine.Random;
 

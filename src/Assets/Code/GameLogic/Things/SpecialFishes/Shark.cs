@@ -1,4 +1,3 @@
-using Assets.Code.GameLogic.UI.Panels.StandartPanels;
 using Assets.Code.GameLogic.UI.Settings;
 using Assets.Code.Libaries.Generic;
 using Assets.Code.Things;

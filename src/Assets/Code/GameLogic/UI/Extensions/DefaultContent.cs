@@ -13,7 +13,7 @@ namespace Assets.Code.GameLogic.UI.Extensions
         private void Start()
         {
             // Hosting or joining both count as multiplayer.
-            if (Server.Active || Player.Exists)
+            if (Net.Server.Active || Player.Exists)
             {
                 SinglePlayer.SetActive(false);
                 MultiPlayer.SetActive(true);

@@ -30,7 +30,7 @@ namespace Assets.Code.GameLogic.UI.Extensions
                 Debug.Log("Call GetAuthSessionTicket first!");
             }
 
-            EUserHasLicenseForAppResult licenseForApp = SteamUser.UserHasLicenseForApp(SteamUser.GetSteamID(), AppId_t.FeedAndGrowFish);
+            EUserHasLicenseForAppResult licenseForApp = SteamUser.UserHasLicenseForApp(SteamUser.GetSteamID(), SteamUtils.GetAppID());
 
             // The session is needed only for the licence check, so it ends straight afterwards.
             SteamUser.EndAuthSession(SteamUser.GetSteamID());

@@ -63,7 +63,7 @@ namespace Assets.Code.GameLogic.UI.Dialogues.Chat
 
             // With neither a server nor a client player there is no one to chat with, so the box
             // closes itself.
-            if (!Server.Active && !Player.Exists)
+            if (!Net.Server.Active && !Player.Exists)
             {
                 gameObject.SetActive(false);
             }
@@ -88,7 +88,7 @@ namespace Assets.Code.GameLogic.UI.Dialogues.Chat
                         };
                         Player.Instance.SendToServer(packet);
                     }
-                    else if (Server.Active)
+                    else if (Net.Server.Active)
                     {
                         if (PlayerController.Instance != null)
                         {

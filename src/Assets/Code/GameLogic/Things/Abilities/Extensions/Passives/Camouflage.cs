@@ -1,6 +1,5 @@
 using Assets.Code.GameLogic.Things.Extensions;
 using Assets.Code.Things.Extensions;
-using Assets.Code.Things.Extensions.FX;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using UnityEngine;
