@@ -229,11 +229,11 @@ namespace Assets.Code.GameLogic.Net
 		{
 			base.Start();
 
-			ioThread = new Thread(IOClients);
-			ioThread.Start();
-
 			Clients = new List<Client>();
 			ClientsToremove = new List<Client>();
+
+			ioThread = new Thread(IOClients);
+			ioThread.Start();
 			socket = CreateServerSocket((ushort)ServerSettings.Instance[ServerSettings.I.TCP_PORT]);
 
 			_UDPBroadcaster = new global::NORTERIX.UDPServerHandler<Packets.ThingUpdatePacket, ClientPlayStateUDP>((ushort)ServerSettings.Instance[ServerSettings.I.UDP_PORT]);

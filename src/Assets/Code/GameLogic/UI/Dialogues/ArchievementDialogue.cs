@@ -1,0 +1,32 @@
+using System.Collections;
+using UnityEngine;
+
+namespace Assets.Code.GameLogic.UI.Dialogues
+{
+    /// <summary>
+    /// Pop-up for an unlocked achievement: its name, description and sprite. It closes itself after
+    /// 4 seconds so it does not hold up the game.
+    /// </summary>
+    public class ArchievementDialogue : Dialogue
+    {
+        [SerializeField]
+        private tk2dTextMesh description;
+        [SerializeField]
+        private tk2dBaseSprite sprite;
+
+        public static void Show(string name, string description, string sprite)
+        {
+            var dialogue = ((GameObject) Instantiate(Resources.Load("UI/Dialogues/ArchievementDialogue"))).GetComponent<ArchievementDialogue>();
+            dialogue.label.text = name;
+            dialogue.description.text = description;
+            dialogue.sprite.SetSprite(sprite);
+            dialogue.StartCoroutine(dialogue.CloseLater(4f));
+        }
+
+        IEnumerator CloseLater(float time)
+        {
+            yield return new WaitForSeconds(time);
+            Close();
+        }
+    }
+}

@@ -1,0 +1,153 @@
+// Stands in for 2D Toolkit (tk2d): sprite and text components as data, text written to the console, clicks raised by SimulateClick.
+using System;
+using UnityEngine;
+
+public class tk2dBaseSprite : MonoBehaviour
+{
+    [SerializeField]
+    private Color _color = Color.white;
+    [SerializeField]
+    private Vector3 _scale = Vector3.one;
+    [SerializeField]
+    private string _spriteName;
+
+    public Color color
+    {
+        get { return _color; }
+        set { _color = value; }
+    }
+
+    public Vector3 scale
+    {
+        get { return _scale; }
+        set { _scale = value; }
+    }
+
+    public void SetSprite(string spriteName)
+    {
+        _spriteName = spriteName;
+    }
+}
+
+public class tk2dSprite : tk2dBaseSprite
+{
+}
+
+public class tk2dSlicedSprite : tk2dBaseSprite
+{
+    [SerializeField]
+    private Vector2 _dimensions;
+
+    public Vector2 dimensions
+    {
+        get { return _dimensions; }
+        set { _dimensions = value; }
+    }
+}
+
+public class tk2dTiledSprite : tk2dBaseSprite
+{
+    [SerializeField]
+    private Vector2 _dimensions;
+
+    public Vector2 dimensions
+    {
+        get { return _dimensions; }
+        set { _dimensions = value; }
+    }
+}
+
+public class tk2dTextMesh : MonoBehaviour
+{
+    [SerializeField]
+    private string _text = "";
+    [SerializeField]
+    private Color _color = Color.white;
+    [SerializeField]
+    private Vector3 _scale = Vector3.one;
+
+    // Each new text is shown on the console, the only screen here, as "[object name] text".
+    public string text
+    {
+        get { return _text; }
+        set
+        {
+            if (value != _text)
+            {
+                Console.WriteLine("[" + gameObject.name + "] " + value);
+            }
+            _text = value;
+        }
+    }
+
+    public Color color
+    {
+        get { return _color; }
+        set { _color = value; }
+    }
+
+    public Vector3 scale
+    {
+        get { return _scale; }
+        set { _scale = value; }
+    }
+
+    // No mesh is built here; the text is already on the console.
+    public void ForceBuild()
+    {
+    }
+}
+
+public class tk2dCameraAnchor : MonoBehaviour
+{
+}
+
+public class tk2dUIItem : MonoBehaviour
+{
+    public GameObject sendMessageTarget;
+    public string SendMessageOnClickMethodName = "";
+
+    public event Action OnClick;
+
+    // Stand-in for a pointer click: fires OnClick, then sends the named message to the target object.
+    public void SimulateClick()
+    {
+        if (OnClick != null)
+        {
+            OnClick();
+        }
+        if (sendMessageTarget != null && !string.IsNullOrEmpty(SendMessageOnClickMethodName))
+        {
+            sendMessageTarget.SendMessage(SendMessageOnClickMethodName);
+        }
+    }
+}
+
+public class tk2dUITextInput : MonoBehaviour
+{
+    [SerializeField]
+    private string _text = "";
+    private bool _isFocus;
+
+    public string Text
+    {
+        get { return _text; }
+        set { _text = value; }
+    }
+
+    public void SetFocus()
+    {
+        _isFocus = true;
+    }
+
+    // Public because the game's code calls it.
+    public void InputDeselected()
+    {
+        _isFocus = false;
+    }
+}
+
+// Only the target of the game's 'tk2dUIScrollableArea' alias.
+public class tk2dUIRuntimeTextAreaClipping : MonoBehaviour
+{
+}
