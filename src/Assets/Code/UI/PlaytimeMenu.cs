@@ -1,4 +1,3 @@
-using Assets.Code.GameLogic.Net;
 using UnityEngine;
 
 namespace Assets.Code.UI
@@ -16,7 +15,7 @@ namespace Assets.Code.UI
         {
             Instance = this;
             // A map starts with the menu open, since no creature has been chosen yet.
-            Set(false);
+            Turn(false);
         }
 
         void Update()
@@ -29,18 +28,9 @@ namespace Assets.Code.UI
 
         /// <summary>
         /// true hides the menu and gives the controls to the game, false shows the menu with the
-        /// cursor. Offline the game stands still while the menu is open.
+        /// cursor.
         /// </summary>
         public void Turn(bool value)
-        {
-            Set(value);
-            if (!Server.Active && !Player.Exists)
-            {
-                Time.timeScale = value ? 1f : 0f;
-            }
-        }
-
-        private void Set(bool value)
         {
             STATE = value;
             for (int i = 0; i < transform.childCount; i++)

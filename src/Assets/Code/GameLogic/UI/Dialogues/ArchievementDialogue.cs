@@ -1,11 +1,9 @@
-using System.Collections;
 using UnityEngine;
 
 namespace Assets.Code.GameLogic.UI.Dialogues
 {
     /// <summary>
-    /// Pop-up for an unlocked achievement: its name, description and sprite. It closes itself after
-    /// 4 seconds so it does not hold up the game.
+    /// Pop-up for an unlocked achievement: its name, description and sprite.
     /// </summary>
     public class ArchievementDialogue : Dialogue
     {
@@ -20,13 +18,6 @@ namespace Assets.Code.GameLogic.UI.Dialogues
             dialogue.label.text = name;
             dialogue.description.text = description;
             dialogue.sprite.SetSprite(sprite);
-            dialogue.StartCoroutine(dialogue.CloseLater(4f));
-        }
-
-        IEnumerator CloseLater(float time)
-        {
-            yield return new WaitForSeconds(time);
-            Close();
         }
     }
 }
