@@ -1,14 +1,25 @@
 // Placeholder map scenes: a Map whose Root is a sized MapQuadTree, a ground collider on layer 8 for
-// the spawn raycasts, and the food and creature generators.
+// the spawn raycasts, the water level, the food, fruit and creature generators with their spawns,
+// and the HUD singletons the game reads through a static Instance.
 using System.Collections.Generic;
+using System.Reflection;
 using Assets.Code;
+using Assets.Code.GameLogic.Things;
+using Assets.Code.GameLogic.Things.Foods;
+using Assets.Code.GameLogic.Things.Water;
+using Assets.Code.GameLogic.UI;
 using Assets.Code.GameLogic.UI.Server;
 using Assets.Code.Maps;
+using Assets.Code.Things;
+using Assets.Code.UI;
+using Assets.Code.UI.Extensions;
+using Code.Core.Client.UI.Scripts;
 using UnityEngine;
 
 public static partial class Scenes
 {
     static readonly string[] MapNames = { "River map", "Alpha map" };
+    static readonly string[] MapFishes = { "Goldfish", "Zibra", "Pike", "Catfish" };
 
     static bool BuildMap(string name)
     {
@@ -17,7 +28,7 @@ public static partial class Scenes
             return false;
         }
 
-        var size = new Vector2(200f, 200f);
+        var size = new Vector2(100f, 100f);
         var map = new GameObject(name);
         map.SetActive(false);
         var root = Child(map, "Root").AddComponent<MapQuadTree>();
@@ -26,20 +37,99 @@ public static partial class Scenes
         ground.layer = 8;
         ground.transform.position = new Vector3(size.x / 2f, -50f, size.y / 2f);
         ground.AddComponent<BoxCollider>().size = new Vector3(size.x, 1f, size.y);
+        Child(map, "WaterLevel").AddComponent<WaterLevel>();
 
         var food = map.AddComponent<FoodGenerator>();
         food.StartVector = new Vector3(0f, 0f, 0f);
         food.EndVector = new Vector3(size.x, 0f, size.y);
+        food.InsectAmount = 5;
+        food.PlanctonList = new List<Food> { Resources.Load<Food>("Food/Plancton") };
+        food.BumphList = new List<Bumph> { Resources.Load<Bumph>("Food/Bumph") };
+        food.ShrimpList = new List<Shrimp> { Resources.Load<Shrimp>("Food/Shrimp") };
         map.AddComponent<NpcGenerator>();
+        var fruit = Add<FruitSpawn>(map, "FruitSpawn");
+        fruit.PrefabFruit = Resources.Load<Fruit>("Food/Fruit");
+        fruit.GetComponent<Rigidbody>().isKinematic = true;
+        fruit.transform.position = new Vector3(size.x / 2f, -40f, size.y / 2f);
 
         var mapComponent = map.AddComponent<Map>();
         mapComponent.Root = root;
         mapComponent.NpcSpawns = new List<NPCSpawn>();
+        for (int i = 0; i < MapFishes.Length; i++)
+        {
+            var spawn = Add<NPCSpawn>(map, MapFishes[i] + " Spawn");
+            spawn.fish = Resources.Load<LivingEntity>("NPCS/" + MapFishes[i]);
+            spawn.range = 10f;
+            spawn.transform.position = new Vector3(size.x * (0.4f + 0.2f * (i % 2)), -25f, size.y * (0.4f + 0.2f * (i / 2)));
+            mapComponent.NpcSpawns.Add(spawn);
+        }
         mapComponent.Sun = Child(map, "Sun").AddComponent<Light>();
         mapComponent.StartCameraRoot = Child(map, "StartCameraRoot").transform;
         mapComponent.StartCameraRoot.position = new Vector3(size.x / 2f, -10f, size.y / 2f);
         Child(map, "ServerSettingsButton").AddComponent<ServerSettingsButton>();
+        BuildHud(Child(map, "HUD"));
         map.SetActive(true);
         return true;
+    }
+
+    static void BuildHud(GameObject hud)
+    {
+        hud.AddComponent<BonusROOT>();
+        Add<MyFishState>(hud, "MyFishState").RespawnLabel = Add<tk2dTextMesh>(hud, "RespawnLabel");
+        var health = Add<MyHealth>(hud, "MyHealth");
+        health.tiled = health.gameObject.AddComponent<tk2dTiledSprite>();
+        health.label = Add<tk2dTextMesh>(health.gameObject, "HealthLabel");
+        Add<MyEnergy>(hud, "MyEnergy").tiled = Add<tk2dTiledSprite>(hud, "EnergyBar");
+        Add<MyExperience>(hud, "MyExperience").tiled = Add<tk2dTiledSprite>(hud, "ExperienceBar");
+        Add<MyLevel>(hud, "MyLevel").TextMesh = Add<tk2dTextMesh>(hud, "LevelLabel");
+        var passive = Add<MyPassive>(hud, "MyPassive");
+        passive.slided = Add<tk2dSlicedSprite>(passive.gameObject, "PassiveBar");
+        passive._label = Add<tk2dTextMesh>(passive.gameObject, "PassiveLabel");
+        var active = Add<MyActive>(hud, "MyActive");
+        active.slided = Add<tk2dSlicedSprite>(active.gameObject, "ActiveBar");
+        active.icon = active.gameObject.AddComponent<Icon>();
+        active.HotKey = Add<tk2dTextMesh>(active.gameObject, "ActiveHotKey");
+        Add<MyUltimate>(hud, "MyUltimate").icon = Add<Icon>(hud, "UltimateIcon");
+
+        // The creature choice lives in the in-game menu; clicks reach the filter's private OnClick and SPAWN.
+        var select = Child(Add<PlaytimeMenu>(hud, "PlaytimeMenu").gameObject, "FishSelect");
+        var filter = select.AddComponent<FishSelectFilterButton>();
+        Click(select, select, "OnClick");
+        Click(Child(select, "Play"), select, "SPAWN");
+        filter.parentSlider = Child(select, "Slider").transform;
+        filter.ModelRoot = Child(select, "ModelRoot").transform;
+        filter.Price = Add<tk2dTextMesh>(select, "Price");
+        filter.HP = Add<tk2dTextMesh>(select, "HP");
+        filter.DMG = Add<tk2dTextMesh>(select, "DMG");
+        filter.BITE_SPEED = Add<tk2dTextMesh>(select, "BITE_SPEED");
+        filter.SPEED = Add<tk2dTextMesh>(select, "SPEED");
+        filter.WEIGHT = Add<tk2dTextMesh>(select, "WEIGHT");
+        filter.CurrencySprite = Add<tk2dSprite>(select, "Currency");
+        filter.Passive = Add<Questionmark>(select, "Passive");
+        filter.Active = Add<Questionmark>(select, "Active");
+        filter.Ultimate = Add<Questionmark>(select, "Ultimate");
+        filter.PassiveI = filter.Passive.gameObject.AddComponent<Icon>();
+        filter.ActiveI = filter.Active.gameObject.AddComponent<Icon>();
+        filter.UltimateI = filter.Ultimate.gameObject.AddComponent<Icon>();
+        filter.LockedAnchor = Child(select, "LockedAnchor");
+        filter.UnlockedAnchor = Child(select, "UnlockedAnchor");
+        var button = Add<FishSelectButton>(filter.parentSlider.gameObject, "FishButton");
+        button.gameObject.SetActive(false);
+        button.Text = button.gameObject.AddComponent<tk2dTextMesh>();
+        button.gameObject.AddComponent<tk2dUIItem>();
+        button.LockedSprite = Add<tk2dSprite>(button.gameObject, "Locked");
+        typeof(FishSelectFilterButton).GetField("exampleButton", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(filter, button);
+    }
+
+    static T Add<T>(GameObject parent, string name) where T : Component
+    {
+        return Child(parent, name).AddComponent<T>();
+    }
+
+    static void Click(GameObject item, GameObject target, string method)
+    {
+        var click = item.AddComponent<tk2dUIItem>();
+        click.sendMessageTarget = target;
+        click.SendMessageOnClickMethodName = method;
     }
 }

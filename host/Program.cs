@@ -1,5 +1,6 @@
 // The engine's part of starting the game: the boot scene with Launcher, then the frame loop in real
-// time until Application.Quit() or Ctrl+C. Scenes the code loads by name are built by Scenes.Build.
+// time until Application.Quit() or Ctrl+C, then the teardown. Scenes the code loads by name are built
+// by Scenes.Build.
 using System;
 using Assets.Code.GameLogic;
 using UnityEngine;
@@ -13,5 +14,7 @@ public static class Program
         Engine.SceneBuilder = Scenes.Build;
         new GameObject("Launcher").AddComponent<Launcher>();
         Engine.Run(() => !stop);
+        // Destroys every object, so the game's OnDestroy closes its sockets and threads.
+        Engine.Reset();
     }
 }

@@ -208,6 +208,8 @@ namespace UnityEngine
             }
         }
 
+        internal int _liveSince;
+
         internal override void Refresh(bool goLive)
         {
             if (_destroyed)
@@ -225,6 +227,7 @@ namespace UnityEngine
             if (on && !_live)
             {
                 _live = true;
+                _liveSince = Engine._round;
                 Send(OnEnableMsg);
                 if (!_started && !_startQueued)
                 {

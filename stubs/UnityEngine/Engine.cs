@@ -146,14 +146,19 @@ namespace UnityEngine
                 _objects.AddRange(_incoming);
                 _incoming.Clear();
             }
-            foreach (GameObject go in _objects.ToArray())
+            // objects made while others are destroyed (a singleton read in OnDestroy) are destroyed too
+            while (_objects.Count > 0)
             {
-                if (go._transform._parent is null)
+                GameObject[] all = _objects.ToArray();
+                _objects.Clear();
+                foreach (GameObject go in all)
                 {
-                    DestroyNow(go);
+                    if (go._transform._parent is null)
+                    {
+                        DestroyNow(go);
+                    }
                 }
             }
-            _objects.Clear();
             _behaviours.Clear();
             _starts.Clear();
             _coroutines.Clear();
@@ -194,11 +199,15 @@ namespace UnityEngine
             }
         }
 
+        // A script switched on while a message goes round gets that message from the next round on.
+        internal static int _round;
+
         private static void CallAll(int message)
         {
+            int round = ++_round;
             foreach (MonoBehaviour mb in _behaviours.ToArray())
             {
-                if (mb._live && mb._started)
+                if (mb._live && mb._started && mb._liveSince != round)
                 {
                     mb.Send(message);
                 }

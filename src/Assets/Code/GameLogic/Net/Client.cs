@@ -69,6 +69,11 @@ namespace Assets.Code.GameLogic.Net
             }
         }
 
+        public void Close()
+        {
+            ConnectionHandler.Socket.Close();
+        }
+
         public long Ping { get; set; }
 
         public string Version { get; set; }
