@@ -14,7 +14,9 @@ public static class Program
         Engine.SceneBuilder = Scenes.Build;
         new GameObject("Launcher").AddComponent<Launcher>();
         Engine.Run(() => !stop);
-        // Destroys every object, so the game's OnDestroy closes its sockets and threads.
+        // Destroys every object, so the game's OnDestroy closes its sockets and threads, then
+        // writes the player prefs as the engine does when the application quits.
         Engine.Reset();
+        PlayerPrefs.Save();
     }
 }
