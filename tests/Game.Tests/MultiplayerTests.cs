@@ -147,6 +147,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void WithUPnPTheServerForwardsItsPortsWhileItRuns()
+        {
+            ServerSettings.Instance[ServerSettings.B.UPnP] = true;
+            Server server = StartServer();
+            Open.Nat.NatDevice router = new Open.Nat.NatDiscoverer().DiscoverDeviceAsync().Result;
+            Func<string> mapped = () => string.Join(",", router.GetAllMappingsAsync().Result
+                .Where(m => m.PublicPort == _tcpPort || m.PublicPort == _udpPort).Select(m => m.Protocol + ":" + m.PublicPort).OrderBy(x => x));
+            Assert.Equal("Tcp:" + _tcpPort + ",Udp:" + _udpPort, mapped());
+
+            UnityEngine.Object.Destroy(server);
+            Step();
+            Assert.Equal(string.Empty, mapped());
+        }
+
+        [Fact]
         public void LoginOverTcpIsRefusedAndTheServerDropsTheClient()
         {
             StartServer();
