@@ -113,6 +113,7 @@ public static partial class Scenes
         filter.UltimateI = filter.Ultimate.gameObject.AddComponent<Icon>();
         filter.LockedAnchor = Child(select, "LockedAnchor");
         filter.UnlockedAnchor = Child(select, "UnlockedAnchor");
+        filter.LockedText = Add<tk2dTextMesh>(filter.LockedAnchor, "LockedText");
         var button = Add<FishSelectButton>(filter.parentSlider.gameObject, "FishButton");
         button.gameObject.SetActive(false);
         button.Text = button.gameObject.AddComponent<tk2dTextMesh>();

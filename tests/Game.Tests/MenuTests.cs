@@ -198,18 +198,6 @@ namespace Game.Tests
 
         // ---- menus and buttons ----
         [Fact]
-        public void MainMenuShowsTheVersionThenTheLicenceCheckLeavesTheFatalDialogueAlone()
-        {
-            SceneManager.LoadScene("MainMenu");
-            Cursor.visible = false;
-            StepUntil(() => Object.FindObjectOfType<Dialogue>() != null);
-            Assert.True(Cursor.visible);
-            Assert.Contains("[VersionLabel] early access - v. 0.4.2.0", ConsoleText);
-            Assert.Equal("Empty", SceneManager.GetActiveScene().name);
-            Assert.Contains("[Label] You don't have rights to play this game", ConsoleText);
-        }
-
-        [Fact]
         public void OpenMainMenuUnpausesAndLoadsTheMenuThroughTheLoadingScreen()
         {
             Time.timeScale = 0f;
@@ -339,7 +327,6 @@ namespace Game.Tests
             LoadMap();
             Make("Stats").AddComponent<SteamStatsAndAchievements>();
             var filter = Object.FindObjectOfType<FishSelectFilterButton>();
-            filter.LockedText = Make("LockedText", filter.gameObject).AddComponent<tk2dTextMesh>();
             Click(filter);
             Step();
             var button = filter.parentSlider.gameObject.GetComponentsInChildren<FishSelectButton>(true).Single(b => b.ThisLivingEntity == pike);

@@ -19,8 +19,10 @@ namespace Game.Tests
         [Fact]
         public void StartReachesTheMenuAndTheRefusedLicenceShowsTheFatalDialogue()
         {
+            Cursor.visible = false;
             Boot();
             StepUntil(() => ConsoleText.Contains("You don't have rights to play this game"));
+            Assert.True(Cursor.visible);
 
             int label = ConsoleText.IndexOf("[VersionLabel] early access - v. 0.4.2.0");
             Assert.True(label >= 0);
