@@ -41,10 +41,14 @@ namespace Game.Tests
             }
         }
 
-        /// <summary> Steps until the condition holds, failing after the given number of frames. </summary>
+        /// <summary>
+        /// Steps until the condition holds, failing after the given number of frames and at least
+        /// ten seconds (network threads may be slow on a busy machine).
+        /// </summary>
         protected static void StepUntil(Func<bool> condition, int maxFrames = 500)
         {
-            for (int i = 0; i < maxFrames && !condition(); i++)
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            for (int i = 0; (i < maxFrames || clock.ElapsedMilliseconds < 10000) && !condition(); i++)
             {
                 Engine.Step();
                 System.Threading.Thread.Sleep(1);

@@ -5,23 +5,13 @@ using UnityEngine;
 public class tk2dBaseSprite : MonoBehaviour
 {
     [SerializeField]
-    private Color _color = Color.white;
-    [SerializeField]
-    private Vector3 _scale = Vector3.one;
-    [SerializeField]
     private string _spriteName;
 
-    public Color color
-    {
-        get { return _color; }
-        set { _color = value; }
-    }
+    [field: SerializeField]
+    public Color color { get; set; } = Color.white;
 
-    public Vector3 scale
-    {
-        get { return _scale; }
-        set { _scale = value; }
-    }
+    [field: SerializeField]
+    public Vector3 scale { get; set; } = Vector3.one;
 
     public void SetSprite(string spriteName)
     {
@@ -35,36 +25,20 @@ public class tk2dSprite : tk2dBaseSprite
 
 public class tk2dSlicedSprite : tk2dBaseSprite
 {
-    [SerializeField]
-    private Vector2 _dimensions;
-
-    public Vector2 dimensions
-    {
-        get { return _dimensions; }
-        set { _dimensions = value; }
-    }
+    [field: SerializeField]
+    public Vector2 dimensions { get; set; }
 }
 
 public class tk2dTiledSprite : tk2dBaseSprite
 {
-    [SerializeField]
-    private Vector2 _dimensions;
-
-    public Vector2 dimensions
-    {
-        get { return _dimensions; }
-        set { _dimensions = value; }
-    }
+    [field: SerializeField]
+    public Vector2 dimensions { get; set; }
 }
 
 public class tk2dTextMesh : MonoBehaviour
 {
     [SerializeField]
     private string _text = "";
-    [SerializeField]
-    private Color _color = Color.white;
-    [SerializeField]
-    private Vector3 _scale = Vector3.one;
 
     // Each new text is shown on the console, the only screen here, as "[object name] text".
     public string text
@@ -80,17 +54,11 @@ public class tk2dTextMesh : MonoBehaviour
         }
     }
 
-    public Color color
-    {
-        get { return _color; }
-        set { _color = value; }
-    }
+    [field: SerializeField]
+    public Color color { get; set; } = Color.white;
 
-    public Vector3 scale
-    {
-        get { return _scale; }
-        set { _scale = value; }
-    }
+    [field: SerializeField]
+    public Vector3 scale { get; set; } = Vector3.one;
 
     // No mesh is built here; the text is already on the console.
     public void ForceBuild()
