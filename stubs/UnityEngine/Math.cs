@@ -539,6 +539,17 @@ namespace UnityEngine
 
     public sealed class Random
     {
+        private static System.Random _random = new System.Random();
+
+        // Seeds the generator, so a test is repeatable.
+        public static void InitState(int seed)
+        {
+            lock (typeof(Random))
+            {
+                _random = new System.Random(seed);
+            }
+        }
+
         // A float in min..max.
         public static float Range(float min, float max)
         {
@@ -548,16 +559,25 @@ namespace UnityEngine
         // An int in min..max-1 (min when max equals min).
         public static int Range(int min, int max)
         {
-            if (max > min)
+            lock (typeof(Random))
             {
-                return min + System.Random.Shared.Next(max - min);
+                if (max > min)
+                {
+                    return min + _random.Next(max - min);
+                }
+                return max < min ? min - _random.Next(min - max) : min;
             }
-            return max < min ? min - System.Random.Shared.Next(min - max) : min;
         }
 
         public static float value
         {
-            get { return (float)System.Random.Shared.NextDouble(); }
+            get
+            {
+                lock (typeof(Random))
+                {
+                    return (float)_random.NextDouble();
+                }
+            }
         }
     }
 

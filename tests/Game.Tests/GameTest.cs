@@ -25,6 +25,7 @@ namespace Game.Tests
             PlayerPrefs.Folder = Folder;
             Engine.SceneBuilder = Scenes.Build;
             Time.timeScale = 1f;
+            UnityEngine.Random.InitState(1);
             Console.SetOut(_console);
         }
 
