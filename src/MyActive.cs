@@ -5,6 +5,7 @@ using Assets.Code.Maps;
 using Assets.Code.UI;
 using Assets.Code.GameLogic.UI;
 using Assets.Code.GameLogic.UI.Settings;
+using Code.Core.Client.UI.Scripts;
 using UnityEngine;
 using System.Timers;
 

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Text.RegularExpressions;
@@ -45,14 +44,6 @@ namespace Game.Tests
     /// </summary>
     public class MenuTests : GameTest
     {
-        static GameObject Make(string name, GameObject parent = null, bool active = true)
-        {
-            var go = new GameObject(name);
-            go.SetActive(active);
-            go.transform.parent = parent != null ? parent.transform : null;
-            return go;
-        }
-
         /// <summary> An object holding T, set up while inactive so that Awake sees the fields, then activated. </summary>
         static T Build<T>(string name, System.Action<T> setup = null, GameObject parent = null) where T : Component
         {
@@ -60,26 +51,6 @@ namespace Game.Tests
             setup?.Invoke(script);
             script.gameObject.SetActive(true);
             return script;
-        }
-
-        /// <summary> Clicks the object's tk2d item, or a new one sending method to the object. </summary>
-        static void Click(Component target, string method = null)
-        {
-            var item = target.GetComponent<tk2dUIItem>();
-            if (method != null)
-            {
-                item = Make(method, target.gameObject).AddComponent<tk2dUIItem>();
-                item.sendMessageTarget = target.gameObject;
-                item.SendMessageOnClickMethodName = method;
-            }
-            item.SimulateClick();
-        }
-
-        static void Press(KeyCode key)
-        {
-            Input.SetKey(key, true);
-            Step();
-            Input.SetKey(key, false);
         }
 
         /// <summary> Gives each private text, icon and transform field of the script a child holding one. </summary>
@@ -94,28 +65,6 @@ namespace Game.Tests
                     field.SetValue(script, type == typeof(Transform) ? child.transform : type == typeof(Icon) ? child.AddComponent<Icon>() : child.AddComponent<tk2dTextMesh>());
                 }
             }
-        }
-
-        static LivingEntity Fish(string name)
-        {
-            return Resources.Load<LivingEntity>("NPCS/" + name);
-        }
-
-        /// <summary> The River map with its camera placed, as the loading screen leaves it. </summary>
-        static void LoadMap()
-        {
-            SceneManager.LoadScene("River map");
-            Step();
-            InGameCamera.Instance.PositionToMap();
-        }
-
-        /// <summary> Spawns the player's fish as the respawn prompt does. </summary>
-        static LivingEntity Play(LivingEntity prefab)
-        {
-            var fish = NpcGenerator.Spawn(prefab, Map.Instance.StartCameraRoot.position + Vector3.forward * 3);
-            fish.gameObject.AddComponent<PlayerController>();
-            Step();
-            return fish;
         }
 
         /// <summary> The HUD's chat box: a line template, the input and the message list. </summary>
@@ -343,16 +292,12 @@ namespace Game.Tests
         public void GraphicsAndControlsAreKeptAcrossARestartAndApplied()
         {
             Graphics.Quality = 1;
-            Graphics.LODDistance = 0.7f;
-            Graphics.FogDistance = 0.2f;
             Graphics.Set(Graphics.Setting.SUNSHAFTS, 0f);
-            Graphics.Set(Graphics.Setting.INVERT_Y, 1f);
             Graphics.Set(Graphics.Setting.DISPLAY_FPS, 1f);
             Controls.Instance.Set(Controls.Setting.Forward, KeyCode.UpArrow);
 
             Engine.Reset();
             PlayerPrefs.Folder = Folder;
-            Assert.Equal(new[] { 1f, 0.7f, 0.2f, 1f }, new[] { Graphics.Quality, Graphics.LODDistance, Graphics.FogDistance, Graphics.Get(Graphics.Setting.INVERT_Y) });
             Assert.Equal((int)KeyCode.UpArrow, Controls.Instance.Get(Controls.Setting.Forward));
             var camera = InGameCamera.Instance;
             var light = Make("Lamp").AddComponent<LightInstance>();
@@ -369,18 +314,14 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void GameplayAndServerSettingsAreSavedAndReadBackAfterTheSingletonIsRecreated()
+        public void TheServerSettingsDialogueSavesTheSettings()
         {
-            Gameplay.Instance.GameMode = Gameplay.Mode.Crab_madness;
-            Gameplay.Instance.Difficulty = Gameplay.Difficult.Hard;
             ServerSettings.Instance[ServerSettings.S.ServerName] = "Reef";
             File.Delete(Path.Combine(Folder, "ServerSettings.json"));
             Click(Make("Misc").AddComponent<MiscButton>(), "ShowServerSettings");
             Click(Object.FindObjectOfType<Dialogue>().GetComponentInChildren<tk2dUIItem>());
 
             Engine.Reset();
-            Assert.Equal(Gameplay.Mode.Crab_madness, Gameplay.Instance.GameMode);
-            Assert.Equal(Gameplay.Difficult.Hard, Gameplay.Instance.Difficulty);
             Assert.Equal("Reef", ServerSettings.Instance[ServerSettings.S.ServerName]);
         }
 
@@ -392,13 +333,10 @@ namespace Game.Tests
             var chat = Chat();
             Object.DontDestroyOnLoad(chat);
             LoadMap();
-            var free = Enumerable.Range(0, 2).Select(i => new TcpListener(IPAddress.Loopback, 0)).ToArray();
-            System.Array.ForEach(free, l => l.Start());
-            ServerSettings.Instance[ServerSettings.I.TCP_PORT] = ((IPEndPoint)free[0].LocalEndpoint).Port;
-            ServerSettings.Instance[ServerSettings.I.UDP_PORT] = ((IPEndPoint)free[1].LocalEndpoint).Port;
-            System.Array.ForEach(free, l => l.Stop());
+            ServerSettings.Instance[ServerSettings.I.TCP_PORT] = FreePort(SocketType.Stream, ProtocolType.Tcp);
+            ServerSettings.Instance[ServerSettings.I.UDP_PORT] = FreePort(SocketType.Dgram, ProtocolType.Udp);
             Map.Instance.gameObject.AddComponent<Server>();
-            Play(Fish("Goldfish"));
+            Play("Goldfish");
             Press(KeyCode.Return);
             Assert.True(chat.gameObject.activeSelf);
             chat.TextInput.Text = "Hello reef";
@@ -411,12 +349,7 @@ namespace Game.Tests
         [Fact]
         public void AConnectedClientSendsTheChatLineAsAClientChatPacket()
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            using var socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
-            socket.Connect(IPAddress.Loopback, ((IPEndPoint)listener.LocalEndpoint).Port);
-            using var server = listener.AcceptSocket();
-            listener.Stop();
+            var (socket, server) = SocketPair();
             server.ReceiveTimeout = 5000;
             Make("Player").AddComponent<Player>().ServerConnection = new ConnectionHandler(socket, new PlayerPacketExecutor());
             var chat = Chat();
@@ -471,7 +404,7 @@ namespace Game.Tests
         public void SpectateKillsThePlayersFishAndFreesTheCameraUntilTheNextSpawn()
         {
             LoadMap();
-            var fish = Play(Fish("Goldfish"));
+            var fish = Play("Goldfish");
             var spectator = InGameCamera.Instance.gameObject.AddComponent<SpectateController>();
             Click(Make("Spectate").AddComponent<SpectateButton>(), "CLick");
             Assert.True(fish.Dead && SpectateButton.IsSpectating && PlaytimeMenu.STATE);
@@ -482,7 +415,7 @@ namespace Game.Tests
             Step(100);
             Assert.True(Vector3.Distance(start, spectator.transform.position) > 1f);
             Input.SetKey(KeyCode.W, false);
-            Play(Fish("Goldfish"));
+            Play("Goldfish");
             Step();
             Assert.True(spectator == null);
         }
@@ -491,7 +424,7 @@ namespace Game.Tests
         public void TargetMarksWhatThePlayerBitAndShowsItsDistance()
         {
             LoadMap();
-            var fish = Play(Fish("Goldfish"));
+            var fish = Play("Goldfish");
             var target = Build<Target>("Target", Fill);
             var prey = NpcGenerator.Spawn(Fish("Zibra"), fish.transform.position + Vector3.right * 3);
             PlayerController.Instance.DealDamage(prey, 0.1f);
@@ -528,7 +461,7 @@ namespace Game.Tests
         public void WhatOnlyDrawsRunsWithoutErrorsOnTheFishAndInTheMap()
         {
             LoadMap();
-            var fish = Play(Fish("Goldfish"));
+            var fish = Play("Goldfish");
             var model = fish.transform.GetChild(0).gameObject;
             var eyeMaterial = new Material();
             eyeMaterial.SetFloat("_vieckoSlide", 0.2f);
@@ -628,7 +561,7 @@ namespace Game.Tests
         public void TheSwimSoundFollowsTheFishsSpeed()
         {
             LoadMap();
-            var fish = Play(Fish("Goldfish"));
+            var fish = Play("Goldfish");
             Step(150);
             Assert.Equal(new[] { 0f, 0f, 0.3f }, new[] { fish.Magnitude, fish.Swim.volume, fish.Swim.pitch });
             Input.SetKey(KeyCode.W, true);

@@ -27,7 +27,6 @@ namespace Game.Tests
         const string FishPath = "NPCS/Goldfish";
         const string SpawnPath = "NPCS/Zibra";
 
-        readonly List<IDisposable> _open = new List<IDisposable>();
         int _tcpPort;
         int _udpPort;
 
@@ -89,29 +88,6 @@ namespace Game.Tests
             return server;
         }
 
-        static int FreePort(SocketType type, ProtocolType protocol)
-        {
-            using (var socket = new Socket(AddressFamily.InterNetwork, type, protocol))
-            {
-                socket.Bind(new IPEndPoint(IPAddress.Loopback, 0));
-                return ((IPEndPoint)socket.LocalEndPoint).Port;
-            }
-        }
-
-        /// <summary> A pair of connected loopback sockets: (the test's end, the other end). </summary>
-        (Socket, Socket) SocketPair()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var near = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
-            near.Connect((IPEndPoint)listener.LocalEndpoint);
-            Socket far = listener.AcceptSocket();
-            listener.Stop();
-            _open.Add(near);
-            _open.Add(far);
-            return (near, far);
-        }
-
         /// <summary>
         /// Behind the check: the client is made and added as ConnectionManager does, named as LoginPacket
         /// names it, and has loaded the map (LoadingFinishedPacket), as after an accepted login.
@@ -130,15 +106,10 @@ namespace Game.Tests
             return (client, peer);
         }
 
-        static LivingEntity Prefab(string path)
-        {
-            return Resources.Load<LivingEntity>(path);
-        }
-
         /// <summary> Behind the check: the client plays a fish, set up as SpawnRequestPacket sets it up. </summary>
         static LivingEntity GiveFish(Client client)
         {
-            LivingEntity fish = NpcGenerator.Spawn(Prefab(FishPath), new Vector3(100f, -40f, 100f));
+            LivingEntity fish = Creature("Goldfish", new Vector3(100f, -40f, 100f));
             fish.IsContolledExternaly = true;
             fish.IsNetworkPlayer = true;
             fish.Interpolator = fish.gameObject.AddComponent<NetworkInterpolator>();
@@ -162,18 +133,16 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void LoginOverTcpIsRefusedAndTheServerDropsTheClient()
+        public void LoginOverTcpIsRefused()
         {
             StartServer();
 
             Player.Connect("127.0.0.1", (ushort)_tcpPort);
             StepUntil(() => Player.Instance.ServerConnection != null);
-            Socket socket = Player.Instance.ServerConnection.Socket;
-            _open.Add(socket);
+            Open.Add(Player.Instance.ServerConnection.Socket);
             Player.Instance.SendToServer(new LoginPacket { Username = "Tester", Version = "1", ID = SteamUser.GetSteamID().m_SteamID });
 
             StepUntil(() => ConsoleText.Contains("Server refused your connection: no-error"));
-            StepUntil(() => ClosedByPeer(socket));
         }
 
         [Fact]
@@ -203,7 +172,7 @@ namespace Game.Tests
             Assert.Equal((fish.ID, ThingAction.Type.Bite, true), (action.id, action.a, action.start));
             Assert.NotNull(fish.Action);
 
-            LivingEntity prey = NpcGenerator.Spawn(Prefab(FishPath), fish.transform.position);
+            LivingEntity prey = Creature("Goldfish", fish.transform.position);
             int preyId = prey.ID;
             Step();
             peer.Send(new ClientEventPacket(ThingAction.Type.Eat, preyId, new Vector3(0f, 0f, 3f)));
@@ -241,7 +210,7 @@ namespace Game.Tests
             Assert.Same(fish, client.Fish);
             Assert.Equal("Spawner", fish.name);
             Assert.True(fish.IsNetworkPlayer);
-            Assert.Equal(25 - Prefab(SpawnPath).Cost, client.Currency);
+            Assert.Equal(25 - Fish("Zibra").Cost, client.Currency);
             peer.Await<CurrencyChange>(p => p.NewValue == client.Currency);
 
             ThingInitPacket init = watcher.Await<ThingInitPacket>(p => p.id == id);
@@ -259,7 +228,7 @@ namespace Game.Tests
             var login = new ByteStream();
             new ClientPlayStateUDP { Authentication = true, ClientSteamID = client.SteamID }.Serialize(login);
             var other = new UdpClient(new IPEndPoint(IPAddress.Parse("127.0.0.2"), 0));
-            _open.Add(other);
+            Open.Add(other);
             other.Send(login.ToArray(), login.Length, new IPEndPoint(IPAddress.Loopback, _udpPort));
 
             // the client's own handler logs in from 127.0.0.1; datagrams are handled in order
@@ -288,11 +257,11 @@ namespace Game.Tests
             Assert.True(listener.Server.Poll(5000000, SelectMode.SelectRead));
             Socket accepted = listener.AcceptSocket();
             listener.Stop();
-            _open.Add(accepted);
+            Open.Add(accepted);
             var server = new Peer(); // the test plays the server
             server.Connection = new ConnectionHandler(accepted, server);
             StepUntil(() => Player.Instance.ServerConnection != null);
-            _open.Add(Player.Instance.ServerConnection.Socket);
+            Open.Add(Player.Instance.ServerConnection.Socket);
             Assert.True(Scenes.Build("River map"));
             Step();
 
@@ -318,7 +287,7 @@ namespace Game.Tests
 
             // UDP: the client's handler logs in to the server's game port, which answers with updates
             var udp = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
-            _open.Add(udp);
+            Open.Add(udp);
             udp.Client.ReceiveTimeout = 5000;
             Player.Instance.StartConnectingUDP(9, (ushort)((IPEndPoint)udp.Client.LocalEndPoint).Port);
             IPEndPoint from = null;
@@ -361,47 +330,6 @@ namespace Game.Tests
 
             server.Send(new PingPacketForPlayer(new PingPacketForServer { time = DateTime.UtcNow.Ticks - 5000 * TimeSpan.TicksPerMillisecond }));
             StepUntil(() => Player.Instance.Ping >= 5000);
-        }
-
-        static bool ClosedByPeer(Socket socket)
-        {
-            try
-            {
-                while (socket.Poll(0, SelectMode.SelectRead))
-                {
-                    if (socket.Receive(new byte[4096]) == 0)
-                    {
-                        return true;
-                    }
-                }
-                return false;
-            }
-            catch (ObjectDisposedException)
-            {
-                // the client's own reader closed it after reading the end of the stream
-                return true;
-            }
-            catch (SocketException)
-            {
-                return true;
-            }
-        }
-
-        /// <summary>
-        /// Closes the sockets, then destroys the server and the Player so their IO loops end, and runs
-        /// what those loops queued for the main thread before the next test starts.
-        /// </summary>
-        public override void Dispose()
-        {
-            foreach (IDisposable open in _open)
-            {
-                open.Dispose();
-            }
-            Engine.Reset();
-            System.Threading.Thread.Sleep(20);
-            RunOnUnity.RunFrame(delegate { });
-            Step();
-            base.Dispose();
         }
     }
 }

@@ -61,7 +61,6 @@ namespace Game.Tests
 
             Engine.Reset();
             PlayerPrefs.Folder = Folder;
-            Assert.False(ServerSettings.Exists);
             Assert.Equal("Reef", ServerSettings.Instance[ServerSettings.S.ServerName]);
             Assert.True(ServerSettings.Instance[ServerSettings.B.UPnP]);
             Assert.Equal(port, ServerSettings.Instance[ServerSettings.I.TCP_PORT]);

@@ -10,7 +10,6 @@ using Assets.Code.Things.Foods;
 using Assets.Code.UI;
 using Assets.Code.UI.Extensions;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Game.Tests
@@ -22,36 +21,6 @@ namespace Game.Tests
     public class WorldTests : GameTest
     {
         static readonly Vector3 Spot = new Vector3(20f, -20f, 20f);
-
-        /// <summary> Loads the River map; without generators nothing but the test's objects lives there. </summary>
-        static Map LoadMap(bool generators)
-        {
-            // The population counts are static and outlive the previous test's objects (food destroyed
-            // before its Start counted it, a fish renamed after its Awake counted it).
-            Plancton.Amount = Bumph.Amount = Shrimp.Amount = Insect.Amount = 0;
-            LivingEntity.FishAmountList.Clear();
-            SceneManager.LoadScene("River map");
-            Step();
-            if (!generators)
-            {
-                Map.Instance.GetComponent<NpcGenerator>().SpawnNPCs = false;
-                Map.Instance.GetComponent<FoodGenerator>().enabled = false;
-            }
-            return Map.Instance;
-        }
-
-        static LivingEntity Creature(string name, Vector3 position)
-        {
-            return NpcGenerator.Spawn(Resources.Load<LivingEntity>("NPCS/" + name), position);
-        }
-
-        /// <summary> Spawns a fish the way MyFishState does once the respawn is paid. </summary>
-        static LivingEntity Player(string name, Vector3 position)
-        {
-            LivingEntity fish = Creature(name, position);
-            fish.gameObject.AddComponent<PlayerController>();
-            return fish;
-        }
 
         static int Count<T>(Map map, string name = null) where T : ActiveThing
         {
@@ -97,7 +66,7 @@ namespace Game.Tests
         public void EatingGivesTheComputedGainsAndALevelThatGrowsTheFish()
         {
             LoadMap(false);
-            LivingEntity fish = Player("Goldfish", Spot);
+            LivingEntity fish = Play("Goldfish", Spot);
             Step();
             Food fruit = ((GameObject)Object.Instantiate(Resources.Load<Food>("Food/Fruit").gameObject, fish._eater.transform.position, Quaternion.identity)).GetComponent<Food>();
             Step();
@@ -139,7 +108,7 @@ namespace Game.Tests
         public void ABiteDealsItsDamageHoldsThePreyAndTheBleedFollows()
         {
             LoadMap(false);
-            LivingEntity pike = Player("Pike", Spot);
+            LivingEntity pike = Play("Pike", Spot);
             LivingEntity prey = Creature("Goldfish", Spot + Vector3.forward * 0.5f);
             prey.Stunned = true;
             var damage = new List<float>();
@@ -287,22 +256,27 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AMinuteOnTheRiverMapWithAPlayerFish()
+        public void AMinuteOnTheRiverMapMovesThePlayerAndTheGeneratorsReplaceWhatIsEaten()
         {
             Map map = LoadMap(true);
-            var spawned = new List<Thing>();
             var removed = new List<Thing>();
-            var eaten = new List<ActiveThing>();
+            int refills = 0;
             map.OnAdd += thing =>
             {
-                spawned.Add(thing);
-                if (thing is LivingEntity entity)
+                if (thing is Food && removed.Count > 0)
                 {
-                    entity.OnEat += eaten.Add;
+                    refills++;
                 }
             };
-            map.OnRemove += removed.Add;
-            Player("Zibra", new Vector3(50f, -25f, 50f));
+            map.OnRemove += thing =>
+            {
+                if (thing is Food)
+                {
+                    removed.Add(thing);
+                }
+            };
+            Vector3 start = new Vector3(50f, -25f, 50f);
+            LivingEntity fish = Play("Zibra", start);
             Input.SetKey(KeyCode.W, true);
             Input.SetAxis("Mouse X", 0.3f);
             for (int second = 0; second < 60; second++)
@@ -314,10 +288,9 @@ namespace Game.Tests
             Input.SetKey(KeyCode.Mouse0, false);
             Input.SetAxis("Mouse X", 0f);
 
-            Assert.Contains(spawned, t => t is LivingEntity);
-            Assert.Contains(spawned, t => t is Food);
-            Assert.Contains(eaten, t => t is Food);
-            Assert.Contains(removed, t => t is Food);
+            Assert.True(Vector3.Distance(start, fish.transform.position) > 5f);
+            Assert.NotEmpty(removed);
+            Assert.True(refills > 0);
             AssertCleanLog();
         }
     }

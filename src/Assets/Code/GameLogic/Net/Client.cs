@@ -69,11 +69,6 @@ namespace Assets.Code.GameLogic.Net
             }
         }
 
-        public void Close()
-        {
-            ConnectionHandler.Socket.Close();
-        }
-
         public long Ping { get; set; }
 
         public string Version { get; set; }

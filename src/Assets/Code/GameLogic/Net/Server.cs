@@ -341,7 +341,6 @@ namespace Assets.Code.GameLogic.Net
 			}
 			
 			MultiplayerTable.Instance.Packet = pack;
-			Debug.Log("Scoreboard: " + string.Join(", ", pack.States.ConvertAll(s => s.name + " " + s.fish + " level " + s.level + " coins " + s.coins + " ping " + s.ping)));
 		}
 
 		/// <summary>
@@ -424,7 +423,6 @@ namespace Assets.Code.GameLogic.Net
 				foreach(Client i in ClientsToremove)
 				{
 					Clients.Remove(i);
-					i.Close();
 				}
 			}
 

@@ -55,7 +55,6 @@ namespace Assets.Code.GameLogic.UI.Settings
         public static float FogDistance
         {
             get { return PlayerPrefs.GetFloat("Graphics.FogDistance", DefaultFogDistance); }
-            set { Store("Graphics.FogDistance", value); }
         }
 
         public static float Get(Setting setting)
