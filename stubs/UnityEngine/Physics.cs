@@ -132,7 +132,8 @@ namespace UnityEngine
                         continue;
                     }
                     Vector3 normal, point;
-                    if (!Overlap(a.Shape, b.Shape, out normal, out point))
+                    float depth;
+                    if (!Overlap(a.Shape, b.Shape, out normal, out point, out depth))
                     {
                         continue;
                     }
@@ -150,6 +151,14 @@ namespace UnityEngine
                         Vector3 vb = VelocityOf(b.Body);
                         Queue(messages, a.Collider, a.Body, "OnCollision" + phase, new Collision(b.Collider, vb - va, new[] { new ContactPoint(point, normal) }));
                         Queue(messages, b.Collider, b.Body, "OnCollision" + phase, new Collision(a.Collider, va - vb, new[] { new ContactPoint(point, -normal) }));
+                        if (!IsDynamic(b.Body))
+                        {
+                            Stop(a.Body, normal, depth);
+                        }
+                        else if (!IsDynamic(a.Body))
+                        {
+                            Stop(b.Body, -normal, depth);
+                        }
                     }
                 }
             }
@@ -183,6 +192,17 @@ namespace UnityEngine
                 {
                     target.SendMessage(method, value);
                 }
+            }
+        }
+
+        // A dynamic body against what does not move: out of the overlap along the normal, and no velocity into it.
+        private static void Stop(Rigidbody body, Vector3 normal, float depth)
+        {
+            body.transform.position += normal * depth;
+            float into = Vector3.Dot(body.velocity, normal);
+            if (into < 0f)
+            {
+                body.velocity -= normal * into;
             }
         }
 
@@ -238,8 +258,9 @@ namespace UnityEngine
             return hits;
         }
 
-        // Overlap of two shapes; normal points from b towards a, point is on b's surface or in the shared region.
-        private static bool Overlap(Shape a, Shape b, out Vector3 normal, out Vector3 point)
+        // Overlap of two shapes; normal points from b towards a, point is on b's surface or in the shared region,
+        // depth is how far a must move along the normal to leave b.
+        private static bool Overlap(Shape a, Shape b, out Vector3 normal, out Vector3 point, out float depth)
         {
             if (!a.IsBox && !b.IsBox)
             {
@@ -247,15 +268,16 @@ namespace UnityEngine
                 float distance = d.magnitude;
                 normal = distance > 1e-6f ? d / distance : Vector3.up;
                 point = b.Center + normal * b.Radius;
-                return distance < a.Radius + b.Radius;
+                depth = a.Radius + b.Radius - distance;
+                return depth > 0f;
             }
             if (!a.IsBox)
             {
-                return SphereBox(a, b, out normal, out point);
+                return SphereBox(a, b, out normal, out point, out depth);
             }
             if (!b.IsBox)
             {
-                bool hit = SphereBox(b, a, out normal, out point);
+                bool hit = SphereBox(b, a, out normal, out point, out depth);
                 normal = -normal;
                 return hit;
             }
@@ -274,17 +296,19 @@ namespace UnityEngine
             point = new Vector3(Math.Max(a.Min.x, b.Min.x) + Math.Min(a.Max.x, b.Max.x),
                 Math.Max(a.Min.y, b.Min.y) + Math.Min(a.Max.y, b.Max.y),
                 Math.Max(a.Min.z, b.Min.z) + Math.Min(a.Max.z, b.Max.z)) / 2f;
+            depth = best;
             return best > 0f;
         }
 
         // Sphere s against box b; normal points from the box towards the sphere.
-        private static bool SphereBox(Shape s, Shape b, out Vector3 normal, out Vector3 point)
+        private static bool SphereBox(Shape s, Shape b, out Vector3 normal, out Vector3 point, out float depth)
         {
             Vector3 local = Quaternion.Inverse(b.Rotation) * (s.Center - b.Center);
             Vector3 closest = new Vector3(Clamp(local.x, b.Half.x), Clamp(local.y, b.Half.y), Clamp(local.z, b.Half.z));
             Vector3 d = local - closest;
             float distance = d.magnitude;
             Vector3 n = distance > 1e-6f ? d / distance : Vector3.up;
+            depth = s.Radius - distance;
             if (distance <= 1e-6f)
             {
                 int axis = 0;
@@ -296,6 +320,7 @@ namespace UnityEngine
                     }
                 }
                 n = Axis(axis) * (Get(local, axis) < 0f ? -1f : 1f);
+                depth = s.Radius + Get(b.Half, axis) - Math.Abs(Get(local, axis));
             }
             normal = b.Rotation * n;
             point = b.Center + b.Rotation * closest;

@@ -479,7 +479,7 @@ namespace Game.Tests
             Make("Face", model).AddComponent<OctopusFace>().gameObject.AddComponent<Damager>();
             fish.WoundDecals.AddProjector(Vector3.right, fish.transform.position, Vector3.one, Vector3.up);
             var reflections = Build<Reflectionligting>("Reflections", r => { r.map = Map.Instance; r.Probes = new List<ReflectionProbe>(); r.Step = Map.Instance.Root._size.x / 2f; });
-            Build<BoxCollider>("Cave", b => { b.transform.position = fish.transform.position; b.size = Vector3.one * 40f; b.gameObject.AddComponent<FogReducer>(); });
+            Build<BoxCollider>("Cave", b => { b.transform.position = fish.transform.position; b.isTrigger = true; b.size = Vector3.one * 40f; b.gameObject.AddComponent<FogReducer>(); });
             Assert.NotNull(GFX.Instance.Spawn("BloodOP", fish.transform.position, Quaternion.identity));
             Step(150);
             fish.SprintRender.Emit(0.5f);

@@ -256,6 +256,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheMapsWallHoldsAFishThatSwimsIntoIt()
+        {
+            LoadMap(false);
+            LivingEntity fish = Creature("Goldfish", new Vector3(1f, -20f, 50f));
+            Step();
+            for (int i = 0; i < 10; i++)
+            {
+                fish.rigidbody.velocity = Vector3.left * 30f;
+                Step();
+            }
+            Assert.InRange(fish.transform.position.x, 0f, 1f);
+        }
+
+        [Fact]
         public void AMinuteOnTheRiverMapMovesThePlayerAndTheGeneratorsReplaceWhatIsEaten()
         {
             Map map = LoadMap(true);
