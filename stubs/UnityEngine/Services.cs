@@ -81,7 +81,7 @@ namespace UnityEngine
 
     public sealed class PlayerPrefs
     {
-        private static string _folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "GameStandIn");
+        private static string _folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.DoNotVerify), "GameStandIn");
         private static Dictionary<string, string> _values;
 
         // Stand-in member: the folder of the prefs file (also Application.persistentDataPath).

@@ -105,7 +105,7 @@ namespace Game.Tests
         {
             string typed = null;
             var dialogue = InputDialogue.Popup("Server address", s => typed = s);
-            dialogue.input.GetComponentInChildren<tk2dTextMesh>().text = "127.0.0.1";
+            dialogue.input.Text = "127.0.0.1";
             Step();
             Press(KeyCode.Return);
             Step();
@@ -260,6 +260,9 @@ namespace Game.Tests
             Step();
             Assert.Equal("River map", NewGameClick.SinglePlayerScenename);
             Assert.Equal(new[] { false, false, true }, tiles.Select(t => t.Lock.activeSelf));
+            // The map locked until the tutorial is done takes no click.
+            Click(tiles[2]);
+            Assert.Equal("River map", NewGameClick.SinglePlayerScenename);
             Click(tiles[1]);
             Step();
             Assert.Equal(new[] { false, true, false }, tiles.Select(t => t.Selected.gameObject.activeSelf));

@@ -78,8 +78,13 @@ public class tk2dUIItem : MonoBehaviour
     public event Action OnClick;
 
     // Stand-in for a pointer click: fires OnClick, then sends the named message to the target object.
+    // A disabled item or one on an inactive object takes no click.
     public void SimulateClick()
     {
+        if (!enabled || !gameObject.activeInHierarchy)
+        {
+            return;
+        }
         if (OnClick != null)
         {
             OnClick();
@@ -97,10 +102,20 @@ public class tk2dUITextInput : MonoBehaviour
     private string _text = "";
     private bool _isFocus;
 
+    // The text mesh that shows what is typed.
+    public tk2dTextMesh inputLabel;
+
     public string Text
     {
         get { return _text; }
-        set { _text = value; }
+        set
+        {
+            _text = value;
+            if (inputLabel != null)
+            {
+                inputLabel.text = value;
+            }
+        }
     }
 
     public void SetFocus()
