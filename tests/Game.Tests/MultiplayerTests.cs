@@ -8,6 +8,7 @@ using Assets.Code.GameLogic.Net;
 using Assets.Code.GameLogic.Net.Packets;
 using Assets.Code.GameLogic.Things.Actions;
 using Assets.Code.GameLogic.UI.Dialogues;
+using Assets.Code.GameLogic.UI.Dialogues.ServerSelect;
 using Assets.Code.GameLogic.UI.Server;
 using Assets.Code.GameLogic.UI.Settings;
 using Assets.Code.Maps;
@@ -132,17 +133,35 @@ namespace Game.Tests
             Assert.Equal(string.Empty, mapped());
         }
 
+        /// <summary> Opens the server list, selects its row and clicks Join. </summary>
+        static void JoinFromTheServerList()
+        {
+            Dialogue.ShowServerList();
+            Step();
+            var list = UnityEngine.Object.FindObjectOfType<ServerList>();
+            Click(list.GetComponentInChildren<ServerSelectItem>());
+            Click(list.GetComponentsInChildren<tk2dUIItem>().Single(i => i.SendMessageOnClickMethodName == "Join"));
+        }
+
         [Fact]
-        public void LoginOverTcpIsRefused()
+        public void JoiningFromTheServerListLogsInAndShowsTheRefusal()
         {
             StartServer();
+            Player.Instance.OnConnect += () => Open.Add(Player.Instance.ServerConnection.Socket);
+            JoinFromTheServerList();
+            Assert.Contains("[Label] Connecting...", ConsoleText);
+            StepUntil(() => ConsoleText.Contains("Client[127.0.0.1] with username: " + SteamFriends.GetPersonaName() + " has connected. ID is: " + SteamUser.GetSteamID().m_SteamID));
+            StepUntil(() => ConsoleText.Contains("[Label] Server refused your connection: no-error"));
+        }
 
-            Player.Connect("127.0.0.1", (ushort)_tcpPort);
-            StepUntil(() => Player.Instance.ServerConnection != null);
-            Open.Add(Player.Instance.ServerConnection.Socket);
-            Player.Instance.SendToServer(new LoginPacket { Username = "Tester", Version = "1", ID = SteamUser.GetSteamID().m_SteamID });
-
-            StepUntil(() => ConsoleText.Contains("Server refused your connection: no-error"));
+        [Fact]
+        public void AFailedConnectIsShownAndThePlayerIsDropped()
+        {
+            ServerSettings.Instance[ServerSettings.I.TCP_PORT] = FreePort(SocketType.Stream, ProtocolType.Tcp);
+            JoinFromTheServerList();
+            StepUntil(() => ConsoleText.Contains("[Label] Could not connect to 127.0.0.1"));
+            Step();
+            Assert.False(Player.Exists);
         }
 
         [Fact]

@@ -63,13 +63,19 @@ namespace Assets.Code.GameLogic.Net
             try
             {
                 // The socket connect runs on a worker thread so the main thread never blocks on
-                // it; _timeout polls for the result.
+                // it; _timeout polls for the result, so a refused connect ends as a timeout.
                 Thread t = new Thread(
                     () =>
                     {
-                        _instance.tcpSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
-                        _instance.tcpSocket.Connect(IPAddress.Parse(address), _tcpPort);
-                        _instance.ServerConnection = new ConnectionHandler(_instance.tcpSocket, new PlayerPacketExecutor());
+                        try
+                        {
+                            _instance.tcpSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+                            _instance.tcpSocket.Connect(IPAddress.Parse(address), _tcpPort);
+                            _instance.ServerConnection = new ConnectionHandler(_instance.tcpSocket, new PlayerPacketExecutor());
+                        }
+                        catch (SocketException)
+                        {
+                        }
                     });
                 t.Start();
                 _instance.StartCoroutine(_instance._timeout(0.2f, t));
@@ -84,7 +90,7 @@ namespace Assets.Code.GameLogic.Net
             // Polls 35 times, 0.1 s apart, so about 3.5 s pass before OnFailedToConnect fires.
             for (int i = 0; i < 35; i++)
             {
-                if (tcpSocket != null && tcpSocket.Connected)
+                if (ServerConnection != null && tcpSocket.Connected)
                 {
                     if (this.OnConnect != null)
                     {

@@ -1,3 +1,7 @@
+using Assets.Code.GameLogic.Net;
+using Assets.Code.GameLogic.Net.Packets;
+using Assets.Code.GameLogic.UI.Server;
+using Steamworks;
 using UnityEngine;
 
 namespace Assets.Code.GameLogic.UI.Dialogues.ServerSelect
@@ -27,6 +31,28 @@ namespace Assets.Code.GameLogic.UI.Dialogues.ServerSelect
                     _selected.Background.color = Highlight;
                 }
             }
+        }
+
+        /// <summary>
+        /// Connects to the selected row's server on the TCP port setting and logs in once connected;
+        /// the server's answer closes the dialogues. Player.Connect may report at once, so the
+        /// handlers come first.
+        /// </summary>
+        void Join()
+        {
+            Player.Instance.OnConnect += () => Player.Instance.SendToServer(new LoginPacket
+            {
+                Username = SteamFriends.GetPersonaName(),
+                Version = AutoSerializedAsset<GameConfig>.Asset.Version,
+                ID = SteamUser.GetSteamID().m_SteamID
+            });
+            Player.Instance.OnFailedToConnect += () =>
+            {
+                Player.Instance.CurrentConnectionDialogue = Dialogue.ShowOk("Could not connect to " + Selected.IP);
+                Destroy(Player.Instance.gameObject);
+            };
+            Player.Connect(Selected.IP, (ushort)ServerSettings.Instance[ServerSettings.I.TCP_PORT]);
+            Player.Instance.CurrentConnectionDialogue = Dialogue.ShowWait("Connecting...");
         }
     }
 }
