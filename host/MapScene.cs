@@ -1,6 +1,6 @@
 // Placeholder map scenes: a Map whose Root is a sized MapQuadTree, a ground collider on layer 8 for
 // the spawn raycasts, the water level, the food, fruit and creature generators with their spawns,
-// and the HUD singletons the game reads through a static Instance.
+// the server settings button, and the HUD singletons the game reads through a static Instance.
 using System.Collections.Generic;
 using System.Reflection;
 using Assets.Code;
@@ -8,6 +8,7 @@ using Assets.Code.GameLogic.Things;
 using Assets.Code.GameLogic.Things.Foods;
 using Assets.Code.GameLogic.Things.Water;
 using Assets.Code.GameLogic.UI;
+using Assets.Code.GameLogic.UI.Dialogues.Chat;
 using Assets.Code.GameLogic.UI.Server;
 using Assets.Code.Maps;
 using Assets.Code.Things;
@@ -19,6 +20,7 @@ using UnityEngine;
 public static partial class Scenes
 {
     static readonly string[] MapNames = { "River map", "Alpha map" };
+    static readonly Vector2 BarSize = new Vector2(100f, 8f);
     static readonly string[] MapFishes = { "Goldfish", "Zibra", "Pike", "Catfish" };
 
     static bool BuildMap(string name)
@@ -66,7 +68,10 @@ public static partial class Scenes
         mapComponent.Sun = Child(map, "Sun").AddComponent<Light>();
         mapComponent.StartCameraRoot = Child(map, "StartCameraRoot").transform;
         mapComponent.StartCameraRoot.position = new Vector3(size.x / 2f, -10f, size.y / 2f);
-        Child(map, "ServerSettingsButton").AddComponent<ServerSettingsButton>();
+        var settings = Child(map, "ServerSettingsButton");
+        settings.AddComponent<ServerSettingsButton>();
+        settings.AddComponent<MiscButton>();
+        Click(settings, settings, "ShowServerSettings");
         BuildHud(Child(map, "HUD"));
         map.SetActive(true);
         return true;
@@ -75,12 +80,14 @@ public static partial class Scenes
     static void BuildHud(GameObject hud)
     {
         hud.AddComponent<BonusROOT>();
+        hud.AddComponent<SteamStatsAndAchievements>();
         Add<MyFishState>(hud, "MyFishState").RespawnLabel = Add<tk2dTextMesh>(hud, "RespawnLabel");
         var health = Add<MyHealth>(hud, "MyHealth");
         health.tiled = health.gameObject.AddComponent<tk2dTiledSprite>();
+        health.tiled.dimensions = BarSize;
         health.label = Add<tk2dTextMesh>(health.gameObject, "HealthLabel");
-        Add<MyEnergy>(hud, "MyEnergy").tiled = Add<tk2dTiledSprite>(hud, "EnergyBar");
-        Add<MyExperience>(hud, "MyExperience").tiled = Add<tk2dTiledSprite>(hud, "ExperienceBar");
+        (Add<MyEnergy>(hud, "MyEnergy").tiled = Add<tk2dTiledSprite>(hud, "EnergyBar")).dimensions = BarSize;
+        (Add<MyExperience>(hud, "MyExperience").tiled = Add<tk2dTiledSprite>(hud, "ExperienceBar")).dimensions = BarSize;
         Add<MyLevel>(hud, "MyLevel").TextMesh = Add<tk2dTextMesh>(hud, "LevelLabel");
         var passive = Add<MyPassive>(hud, "MyPassive");
         passive.slided = Add<tk2dSlicedSprite>(passive.gameObject, "PassiveBar");
@@ -90,6 +97,18 @@ public static partial class Scenes
         active.icon = active.gameObject.AddComponent<Icon>();
         active.HotKey = Add<tk2dTextMesh>(active.gameObject, "ActiveHotKey");
         Add<MyUltimate>(hud, "MyUltimate").icon = Add<Icon>(hud, "UltimateIcon");
+
+        var chat = Add<ChatInterfaces>(hud, "Chat");
+        chat.TextInput = chat.gameObject.AddComponent<tk2dUITextInput>();
+        chat.container = Child(chat.gameObject, "Messages").transform;
+        chat.Example = Add<tk2dTextMesh>(chat.container.gameObject, "Line");
+        chat.Example.gameObject.AddComponent<MeshRenderer>();
+        var target = Add<Target>(hud, "Target");
+        foreach (string field in new[] { "distanceTextMesh", "nameTextMesh", "Sprite", "Arrow" })
+        {
+            var part = Child(target.gameObject, field);
+            Set(target, field, field.EndsWith("TextMesh") ? part.AddComponent<tk2dTextMesh>() : (object)part.transform);
+        }
 
         // The creature choice lives in the in-game menu; clicks reach the filter's private OnClick and SPAWN.
         var select = Child(Add<PlaytimeMenu>(hud, "PlaytimeMenu").gameObject, "FishSelect");
@@ -119,7 +138,12 @@ public static partial class Scenes
         button.Text = button.gameObject.AddComponent<tk2dTextMesh>();
         button.gameObject.AddComponent<tk2dUIItem>();
         button.LockedSprite = Add<tk2dSprite>(button.gameObject, "Locked");
-        typeof(FishSelectFilterButton).GetField("exampleButton", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(filter, button);
+        Set(filter, "exampleButton", button);
+    }
+
+    static void Set(Component script, string field, object value)
+    {
+        script.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(script, value);
     }
 
     static T Add<T>(GameObject parent, string name) where T : Component

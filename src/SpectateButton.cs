@@ -20,6 +20,11 @@ public class SpectateButton : MonoBehaviour
     {
         IsSpectating = true;
         Assets.Code.UI.PlaytimeMenu.Instance.Turn(true);
+        // The camera's spectator controller removes itself once spectating ends, so it is put back.
+        if (Assets.Code.GameLogic.InGameCamera.Instance.GetComponent<SpectateController>() == null)
+        {
+            Assets.Code.GameLogic.InGameCamera.Instance.gameObject.AddComponent<SpectateController>();
+        }
 
         if (Assets.Code.PlayerController.Instance != null)
         {

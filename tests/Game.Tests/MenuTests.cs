@@ -67,18 +67,6 @@ namespace Game.Tests
             }
         }
 
-        /// <summary> The HUD's chat box: a line template, the input and the message list. </summary>
-        static ChatInterfaces Chat()
-        {
-            return Build<ChatInterfaces>("Chat", c =>
-            {
-                c.Example = Make("Line", Make("Messages", c.gameObject)).AddComponent<tk2dTextMesh>();
-                c.Example.gameObject.AddComponent<MeshRenderer>();
-                c.container = c.Example.transform.parent;
-                c.TextInput = c.gameObject.AddComponent<tk2dUITextInput>();
-            });
-        }
-
         // ---- dialogues ----
         [Fact]
         public void WaitAndOkDialoguesScaleInOutliveTheSceneAndCloseAllRunsTheirOnClose()
@@ -277,7 +265,6 @@ namespace Game.Tests
             var pike = Fish("Pike");
             pike.gameObject.AddComponent<RequiresAchievement>().Achievement = Achievement.ACH_CONQUEROR_CRAB2;
             LoadMap();
-            Make("Stats").AddComponent<SteamStatsAndAchievements>();
             var filter = Object.FindObjectOfType<FishSelectFilterButton>();
             Click(filter);
             Step();
@@ -321,7 +308,9 @@ namespace Game.Tests
         {
             ServerSettings.Instance[ServerSettings.S.ServerName] = "Reef";
             File.Delete(Path.Combine(Folder, "ServerSettings.json"));
-            Click(Make("Misc").AddComponent<MiscButton>(), "ShowServerSettings");
+            LoadMap();
+            ServerSettingsButton.Instance.gameObject.SetActive(true);
+            Click(ServerSettingsButton.Instance);
             Click(Object.FindObjectOfType<Dialogue>().GetComponentInChildren<tk2dUIItem>());
 
             Engine.Reset();
@@ -332,10 +321,8 @@ namespace Game.Tests
         [Fact]
         public void EnterOpensTheChatAndTheHostsFishSaysTheLineAsABubble()
         {
-            // Made before the map's HUD, so the box that Enter opens is first updated on the next frame.
-            var chat = Chat();
-            Object.DontDestroyOnLoad(chat);
             LoadMap();
+            var chat = ChatInterfaces.Instance;
             ServerSettings.Instance[ServerSettings.I.TCP_PORT] = FreePort(SocketType.Stream, ProtocolType.Tcp);
             ServerSettings.Instance[ServerSettings.I.UDP_PORT] = FreePort(SocketType.Dgram, ProtocolType.Udp);
             Map.Instance.gameObject.AddComponent<Server>();
@@ -355,8 +342,10 @@ namespace Game.Tests
             var (socket, server) = SocketPair();
             server.ReceiveTimeout = 5000;
             Make("Player").AddComponent<Player>().ServerConnection = new ConnectionHandler(socket, new PlayerPacketExecutor());
-            var chat = Chat();
+            LoadMap();
             Step();
+            PlaytimeMenu.Instance.Turn(true);
+            var chat = ChatInterfaces.Instance;
             chat.gameObject.SetActive(true);
             chat.TextInput.Text = "Hello server";
             Press(KeyCode.Return);
@@ -408,8 +397,8 @@ namespace Game.Tests
         {
             LoadMap();
             var fish = Play("Goldfish");
-            var spectator = InGameCamera.Instance.gameObject.AddComponent<SpectateController>();
             Click(Make("Spectate").AddComponent<SpectateButton>(), "CLick");
+            var spectator = InGameCamera.Instance.GetComponent<SpectateController>();
             Assert.True(fish.Dead && SpectateButton.IsSpectating && PlaytimeMenu.STATE);
             Step();
             Assert.True(PlayerController.Instance == null);
@@ -428,7 +417,7 @@ namespace Game.Tests
         {
             LoadMap();
             var fish = Play("Goldfish");
-            var target = Build<Target>("Target", Fill);
+            var target = Target.Instance;
             var prey = NpcGenerator.Spawn(Fish("Zibra"), fish.transform.position + Vector3.right * 3);
             PlayerController.Instance.DealDamage(prey, 0.1f);
             Step();
@@ -505,7 +494,6 @@ namespace Game.Tests
         {
             Gameplay.Instance.GameMode = Gameplay.Mode.Crab_madness;
             LoadMap();
-            Make("Stats").AddComponent<SteamStatsAndAchievements>();
             var crab = Build<RedCrab>("RedCrab", c =>
             {
                 c.transform.position = Map.Instance.StartCameraRoot.position + Vector3.forward * 3;

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Assets.Code;
 using Assets.Code.GameLogic.Things.Actions;
+using Assets.Code.GameLogic.UI;
 using Assets.Code.GameLogic.Things.Foods;
 using Assets.Code.GameLogic.Things.Insects;
 using Assets.Code.Maps;
@@ -98,9 +99,11 @@ namespace Game.Tests
             Assert.Equal("2", MyLevel.Instance.TextMesh.text);
             Assert.Contains("Level UP!", ConsoleText);
 
-            // The fruit is pulled into the mouth and removed.
+            // The fruit is pulled into the mouth and removed; the HUD's bars show the new values.
             Assert.False(fruit.enabled);
             StepUntil(() => fruit == null, 60);
+            Assert.Equal(fish.Energy * 100f, MyEnergy.Instance.tiled.dimensions.x, 3);
+            Assert.Equal(fish.Experience / fish.GetRequiredExp() * 100f, MyExperience.Instance.tiled.dimensions.x, 3);
             AssertCleanLog();
         }
 
