@@ -25,12 +25,9 @@ namespace Assets.Code.GameLogic.Things.Abilities
         [Multiline(3)]
         public string Description = "missing active description";
         
-        /// <summary>
-        /// Needs PlayerController.Instance to exist, unlike Active.Apply, which checks for null.
-        /// </summary>
         public virtual void Apply(LivingEntity e)
         {
-            if (e == PlayerController.Instance.CurrentLivingEntity)
+            if (e == PlayerController.Instance?.CurrentLivingEntity)
             {
                 MyUltimate.Instance.gameObject.SetActive(true);
             }
