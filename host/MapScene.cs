@@ -1,10 +1,13 @@
 // Placeholder map scenes: a Map whose Root is a sized MapQuadTree, a ground collider on layer 8 for
-// the spawn raycasts, the water level, the food, fruit and creature generators with their spawns,
-// the server settings button, and the HUD singletons the game reads through a static Instance.
+// the spawn raycasts, the water level with its surface trigger, the food, fruit and creature
+// generators with a spawn for every creature of the NPCS folder, a nest beside the spawn of each
+// creature that finds nests, the server settings button, and the HUD singletons the game reads
+// through a static Instance.
 using System.Collections.Generic;
 using System.Reflection;
 using Assets.Code;
 using Assets.Code.GameLogic.Things;
+using Assets.Code.GameLogic.Things.Crabs;
 using Assets.Code.GameLogic.Things.Foods;
 using Assets.Code.GameLogic.Things.Water;
 using Assets.Code.GameLogic.UI;
@@ -21,7 +24,6 @@ public static partial class Scenes
 {
     static readonly string[] MapNames = { "River map", "Alpha map" };
     static readonly Vector2 BarSize = new Vector2(100f, 8f);
-    static readonly string[] MapFishes = { "Goldfish", "Zibra", "Pike", "Catfish" };
 
     static bool BuildMap(string name)
     {
@@ -37,9 +39,15 @@ public static partial class Scenes
         root._size = size;
         var ground = Child(map, "Ground");
         ground.layer = 8;
-        ground.transform.position = new Vector3(size.x / 2f, -50f, size.y / 2f);
-        ground.AddComponent<BoxCollider>().size = new Vector3(size.x, 1f, size.y);
-        Child(map, "WaterLevel").AddComponent<WaterLevel>();
+        // Deep enough that a falling crab does not pass through it in one step.
+        ground.transform.position = new Vector3(size.x / 2f, -59.5f, size.y / 2f);
+        ground.AddComponent<BoxCollider>().size = new Vector3(size.x, 20f, size.y);
+        var water = Child(map, "WaterLevel");
+        water.transform.position = new Vector3(size.x / 2f, 0f, size.y / 2f);
+        water.AddComponent<WaterLevel>();
+        var surface = water.AddComponent<BoxCollider>();
+        surface.isTrigger = true;
+        surface.size = new Vector3(size.x, 1f, size.y);
 
         var food = map.AddComponent<FoodGenerator>();
         food.StartVector = new Vector3(0f, 0f, 0f);
@@ -57,13 +65,21 @@ public static partial class Scenes
         var mapComponent = map.AddComponent<Map>();
         mapComponent.Root = root;
         mapComponent.NpcSpawns = new List<NPCSpawn>();
-        for (int i = 0; i < MapFishes.Length; i++)
+        var nests = new List<Vector3>();
+        LivingEntity[] fishes = Resources.LoadAll<LivingEntity>("NPCS");
+        for (int i = 0; i < fishes.Length; i++)
         {
-            var spawn = Add<NPCSpawn>(map, MapFishes[i] + " Spawn");
-            spawn.fish = Resources.Load<LivingEntity>("NPCS/" + MapFishes[i]);
-            spawn.range = 10f;
-            spawn.transform.position = new Vector3(size.x * (0.4f + 0.2f * (i % 2)), -25f, size.y * (0.4f + 0.2f * (i / 2)));
+            var spawn = Add<NPCSpawn>(map, fishes[i].name + " Spawn");
+            spawn.fish = fishes[i];
+            // Crabs and lobsters walk the ground: their spawns are just above it.
+            bool walker = fishes[i] is Crab || fishes[i] is Lobster;
+            spawn.range = walker ? 5f : 10f;
+            spawn.transform.position = new Vector3(10f + 16f * (i % 6), walker ? -45f : -25f, 10f + 16f * (i / 6));
             mapComponent.NpcSpawns.Add(spawn);
+            if (fishes[i].FindNests)
+            {
+                nests.Add(spawn.transform.position + Vector3.down * 5f);
+            }
         }
         mapComponent.Sun = Child(map, "Sun").AddComponent<Light>();
         mapComponent.StartCameraRoot = Child(map, "StartCameraRoot").transform;
@@ -74,6 +90,10 @@ public static partial class Scenes
         Click(settings, settings, "ShowServerSettings");
         BuildHud(Child(map, "HUD"));
         map.SetActive(true);
+        foreach (Vector3 nest in nests)
+        {
+            Object.Instantiate(Resources.Load("Nest"), nest, Quaternion.identity);
+        }
         return true;
     }
 

@@ -262,19 +262,19 @@ namespace Game.Tests
         [Fact]
         public void RequiresAchievementLocksTheFishInThePicker()
         {
-            var pike = Fish("Pike");
-            pike.gameObject.AddComponent<RequiresAchievement>().Achievement = Achievement.ACH_CONQUEROR_CRAB2;
+            var fish = Fish("Goldfish");
+            fish.gameObject.AddComponent<RequiresAchievement>().Achievement = Achievement.ACH_CONQUEROR_CRAB;
             LoadMap();
             var filter = Object.FindObjectOfType<FishSelectFilterButton>();
             Click(filter);
             Step();
-            var button = filter.parentSlider.gameObject.GetComponentsInChildren<FishSelectButton>(true).Single(b => b.ThisLivingEntity == pike);
+            var button = filter.parentSlider.gameObject.GetComponentsInChildren<FishSelectButton>(true).Single(b => b.ThisLivingEntity == fish);
             Assert.True(button.LockedSprite.gameObject.activeSelf);
             Assert.Equal(string.Empty, button.Text.text);
             Assert.Equal("Locked", button.GetComponentInChildren<SkinnedMeshRenderer>().sharedMaterial.name);
             Click(button);
             Assert.True(filter.LockedAnchor.activeSelf && !filter.UnlockedAnchor.activeSelf);
-            Assert.Contains("[LockedText] Requires achievement:\n" + SteamStatsAndAchievements.GetName(Achievement.ACH_CONQUEROR_CRAB2), ConsoleText);
+            Assert.Contains("[LockedText] Requires achievement:\n" + SteamStatsAndAchievements.GetName(Achievement.ACH_CONQUEROR_CRAB), ConsoleText);
         }
 
         // ---- settings ----
@@ -494,16 +494,7 @@ namespace Game.Tests
         {
             Gameplay.Instance.GameMode = Gameplay.Mode.Crab_madness;
             LoadMap();
-            var crab = Build<RedCrab>("RedCrab", c =>
-            {
-                c.transform.position = Map.Instance.StartCameraRoot.position + Vector3.forward * 3;
-                c.gameObject.AddComponent<Rigidbody>().useGravity = false;
-                c.gameObject.AddComponent<SphereCollider>();
-                var model = Make("Model", c.gameObject);
-                model.AddComponent<Animation>();
-                Make("Mesh", model).AddComponent<SkinnedMeshRenderer>();
-            });
-            crab.gameObject.AddComponent<PlayerController>();
+            LivingEntity crab = Play("RedCrab");
             Step(3);
             Assert.Contains("Received stats and achievements from Steam", ConsoleText);
             crab.Level = 5;

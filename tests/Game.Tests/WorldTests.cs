@@ -37,19 +37,21 @@ namespace Game.Tests
         [Fact]
         public void TheMapFillsWithFoodAndCreaturesAtItsSpawns()
         {
+            // No player yet, as in a new game: the creatures are spawned without one.
+            PlayerController.Instance = null;
             Map map = LoadMap(true);
             NpcGenerator generator = map.GetComponent<NpcGenerator>();
             FoodGenerator food = map.GetComponent<FoodGenerator>();
             Step();
-            Assert.Equal(new[] { "Catfish", "Goldfish", "Pike", "Zibra" }, generator.Fishes.Select(f => f.name));
+            Assert.Equal(generator.Fishes, map.NpcSpawns.Select(s => s.fish));
 
-            // Each creature of the NPCS folder up to rarity x map amount; plankton in full, the rest of
-            // the food to two thirds of its amount off a server.
-            StepUntil(() => generator.Fishes.All(f => Count<LivingEntity>(map, f.name) == (int)f.GetMaxCount())
+            // Each creature of the NPCS folder up to rarity x map amount (the evil king hatches evil crabs
+            // beside it); plankton in full, the rest of the food to two thirds of its amount off a server.
+            StepUntil(() => generator.Fishes.All(f => Count<LivingEntity>(map, f.name) >= (int)f.GetMaxCount())
                 && Count<Plancton>(map) == food.PlanctonAmount
                 && Count<Bumph>(map) == (int)System.Math.Ceiling(food.BumphAmount * 0.66f)
                 && Count<Shrimp>(map) == (int)System.Math.Ceiling(food.ShrimpAmount * 0.66f)
-                && Count<Insect>(map) == (int)System.Math.Ceiling(food.InsectAmount * 0.66f), 400);
+                && Count<Insect>(map) == (int)System.Math.Ceiling(food.InsectAmount * 0.66f), 600);
 
             // Each creature is registered in its Map slot, counted by name and placed at its own spawn.
             foreach (LivingEntity prefab in generator.Fishes)
@@ -58,7 +60,7 @@ namespace Game.Tests
                 List<LivingEntity> living = map.ActiveThings.OfType<LivingEntity>().Where(e => e.name == prefab.name).ToList();
                 Assert.Equal(living.Count, LivingEntity.FishAmountList[prefab.name]);
                 Assert.All(living, e => Assert.Same(e, map.Things[e.ID]));
-                Assert.All(living, e => Assert.True(Vector3.Distance(e.Home, spawn.transform.position) <= spawn.range * 0.7f * Mathf.Sqrt(3f) + 0.01f));
+                Assert.True(living.Count(e => Vector3.Distance(e.Home, spawn.transform.position) <= spawn.range * 0.7f * Mathf.Sqrt(3f) + 0.01f) >= (int)prefab.GetMaxCount());
             }
             AssertCleanLog();
         }
@@ -225,9 +227,9 @@ namespace Game.Tests
             Step();
 
             // The playable creatures the map spawns, smallest first.
-            FishSelectButton[] buttons = filter.parentSlider.GetComponentsInChildren<FishSelectButton>();
-            Assert.Equal(new[] { "Goldfish", "Zibra", "Pike" }, buttons.Select(b => b.ThisLivingEntity.name));
-            buttons[1].GetComponent<tk2dUIItem>().SimulateClick();
+            FishSelectButton[] buttons = filter.parentSlider.gameObject.GetComponentsInChildren<FishSelectButton>(true).Where(b => b.ThisLivingEntity != null).ToArray();
+            Assert.Equal(new[] { "Piranha", "Goldfish", "Zibra", "Trout", "Pike", "Lobster", "Octopus", "Bonrex", "MorayEel", "TigerShark" }, buttons.Select(b => b.ThisLivingEntity.name));
+            buttons[2].GetComponent<tk2dUIItem>().SimulateClick();
             Assert.Equal("10", filter.Price.text);
 
             // Five points do not buy a Zibra; fifteen do.
@@ -235,7 +237,7 @@ namespace Game.Tests
             Assert.Null(FishSelectButton.CurrentlySelectedLivingEntity);
             PlayerCurrency.Amount = 15;
             play.SimulateClick();
-            Assert.Same(buttons[1].ThisLivingEntity, FishSelectButton.CurrentlySelectedLivingEntity);
+            Assert.Same(buttons[2].ThisLivingEntity, FishSelectButton.CurrentlySelectedLivingEntity);
 
             StepUntil(() => ConsoleText.Contains("Press [Space] if you're ready"), 400);
             Assert.True(PlayerController.Instance == null);
