@@ -39,9 +39,10 @@ public static partial class Scenes
         root._size = size;
         var ground = Child(map, "Ground");
         ground.layer = 8;
-        // Deep enough that a falling crab does not pass through it in one step.
+        // Deep enough that a falling crab does not pass through it in one step, and reaching under
+        // the walls so that a crab at the edge still stands on it.
         ground.transform.position = new Vector3(size.x / 2f, -59.5f, size.y / 2f);
-        ground.AddComponent<BoxCollider>().size = new Vector3(size.x, 20f, size.y);
+        ground.AddComponent<BoxCollider>().size = new Vector3(size.x * 2f, 20f, size.y * 2f);
         var water = Child(map, "WaterLevel");
         water.transform.position = new Vector3(size.x / 2f, 0f, size.y / 2f);
         water.AddComponent<WaterLevel>();

@@ -107,7 +107,7 @@ namespace Assets.Code.GameLogic.Things.Actions
 			if (bittenThing is LivingEntity)
 			{
 				LivingEntity livingEntity = bittenThing as LivingEntity;
-				livingEntity.WoundDecals.AddProjector((bittenThing.transform.position - _eater.transform.position).normalized, _eater.transform.position, _eater.transform.lossyScale * _eater.Radius * Random.Range(0.5f, 0.9f), bitter.transform.up);
+				livingEntity.WoundDecals?.AddProjector((bittenThing.transform.position - _eater.transform.position).normalized, _eater.transform.position, _eater.transform.lossyScale * _eater.Radius * Random.Range(0.5f, 0.9f), bitter.transform.up);
 			}
 			// Resetting mouth strength stops a second bite in the same frame of mouth animation.
 			bitter.MouthStrenght = 0f;
