@@ -21,12 +21,6 @@ namespace Game.Tests
         static readonly Vector3 Spot = new Vector3(20f, -20f, 20f);
         static readonly Vector3 Floor = new Vector3(20f, -49f, 20f);
 
-        void AssertCleanLog()
-        {
-            Assert.DoesNotContain("Exception", ConsoleText);
-            Assert.DoesNotContain("Error:", ConsoleText);
-        }
-
         static List<float> Hits(ActiveThing thing)
         {
             var damage = new List<float>();

@@ -46,6 +46,12 @@ namespace Game.Tests
             get { return _console.ToString(); }
         }
 
+        protected void AssertCleanLog()
+        {
+            Assert.DoesNotContain("Exception", ConsoleText);
+            Assert.DoesNotContain("Error:", ConsoleText);
+        }
+
         protected static void Step(int frames = 1)
         {
             for (int i = 0; i < frames; i++)

@@ -28,12 +28,6 @@ namespace Game.Tests
             return map.ActiveThings.OfType<T>().Count(t => name == null || t.name == name);
         }
 
-        void AssertCleanLog()
-        {
-            Assert.DoesNotContain("Exception", ConsoleText);
-            Assert.DoesNotContain("Error:", ConsoleText);
-        }
-
         [Fact]
         public void TheMapFillsWithFoodAndCreaturesAtItsSpawns()
         {
