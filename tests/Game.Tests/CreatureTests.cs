@@ -18,15 +18,7 @@ namespace Game.Tests
     /// </summary>
     public class CreatureTests : GameTest
     {
-        static readonly Vector3 Spot = new Vector3(20f, -20f, 20f);
         static readonly Vector3 Floor = new Vector3(20f, -49f, 20f);
-
-        static List<float> Hits(ActiveThing thing)
-        {
-            var damage = new List<float>();
-            thing.OnTakeDamage += (d, attacker) => damage.Add(d);
-            return damage;
-        }
 
         [Fact]
         public void CrabMadnessOffersTheCrabsAndACrabPlaysWithItsClaw()

@@ -75,6 +75,17 @@ namespace Game.Tests
             Assert.True(condition(), "condition not reached in " + maxFrames + " frames");
         }
 
+        /// <summary> A spot in the open water of the host's map. </summary>
+        protected static readonly Vector3 Spot = new Vector3(20f, -20f, 20f);
+
+        /// <summary> The damage the thing takes from now on. </summary>
+        protected static List<float> Hits(ActiveThing thing)
+        {
+            var damage = new List<float>();
+            thing.OnTakeDamage += (d, attacker) => damage.Add(d);
+            return damage;
+        }
+
         protected static GameObject Make(string name, GameObject parent = null, bool active = true)
         {
             var go = new GameObject(name);

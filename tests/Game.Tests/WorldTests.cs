@@ -21,7 +21,6 @@ namespace Game.Tests
     /// </summary>
     public class WorldTests : GameTest
     {
-        static readonly Vector3 Spot = new Vector3(20f, -20f, 20f);
 
         static int Count<T>(Map map, string name = null) where T : ActiveThing
         {
@@ -110,8 +109,7 @@ namespace Game.Tests
             LivingEntity pike = Play("Pike", Spot);
             LivingEntity prey = Creature("Goldfish", Spot + Vector3.forward * 0.5f);
             prey.Stunned = true;
-            var damage = new List<float>();
-            prey.OnTakeDamage += (d, attacker) => damage.Add(d);
+            List<float> damage = Hits(prey);
 
             // The Bleed passive charges for five seconds.
             StepUntil(() => pike.PassiveValue >= 1f, 300);
