@@ -1,14 +1,15 @@
 // Placeholder map scenes: a Map whose Root is a sized MapQuadTree, a ground collider on layer 8 for
-// the spawn raycasts, the water level with its surface trigger, the food, fruit and creature
-// generators with a spawn for every creature of the NPCS folder, a nest beside the spawn of each
-// creature that finds nests, the server settings button, and the HUD singletons the game reads
-// through a static Instance.
+// the spawn raycasts with one rock on it, the water level with its surface trigger on layer 2 (Ignore
+// Raycast), the food, fruit and creature generators with a spawn for every creature of the NPCS
+// folder, a nest beside the spawn of each creature that finds nests, the server settings button, and
+// the HUD singletons the game reads through a static Instance.
 using System.Collections.Generic;
 using System.Reflection;
 using Assets.Code;
 using Assets.Code.GameLogic.Things;
 using Assets.Code.GameLogic.Things.Crabs;
 using Assets.Code.GameLogic.Things.Foods;
+using Assets.Code.GameLogic.Things.Octopuses;
 using Assets.Code.GameLogic.Things.Water;
 using Assets.Code.GameLogic.UI;
 using Assets.Code.GameLogic.UI.Dialogues.Chat;
@@ -39,11 +40,12 @@ public static partial class Scenes
         root._size = size;
         var ground = Child(map, "Ground");
         ground.layer = 8;
-        // Deep enough that a falling crab does not pass through it in one step, and reaching under
-        // the walls so that a crab at the edge still stands on it.
-        ground.transform.position = new Vector3(size.x / 2f, -59.5f, size.y / 2f);
-        ground.AddComponent<BoxCollider>().size = new Vector3(size.x * 2f, 20f, size.y * 2f);
+        // Deep enough that no step of a falling crab reaches its middle, and reaching under the walls
+        // so that a crab at the edge still stands on it; its top is at -49.5.
+        ground.transform.position = new Vector3(size.x / 2f, -149.5f, size.y / 2f);
+        ground.AddComponent<BoxCollider>().size = new Vector3(size.x * 2f, 200f, size.y * 2f);
         var water = Child(map, "WaterLevel");
+        water.layer = 2;
         water.transform.position = new Vector3(size.x / 2f, 0f, size.y / 2f);
         water.AddComponent<WaterLevel>();
         var surface = water.AddComponent<BoxCollider>();
@@ -77,6 +79,14 @@ public static partial class Scenes
             spawn.range = walker ? 5f : 10f;
             spawn.transform.position = new Vector3(10f + 16f * (i % 6), walker ? -45f : -25f, 10f + 16f * (i / 6));
             mapComponent.NpcSpawns.Add(spawn);
+            if (fishes[i] is Octopus)
+            {
+                // A rock standing on the ground beside the Octopus spawn, for Camouflage.
+                var rock = Child(map, "Rock");
+                rock.layer = 8;
+                rock.transform.position = new Vector3(spawn.transform.position.x + 3f, -47.5f, spawn.transform.position.z);
+                rock.AddComponent<BoxCollider>().size = new Vector3(2f, 4f, 2f);
+            }
             if (fishes[i].FindNests)
             {
                 nests.Add(spawn.transform.position + Vector3.down * 5f);

@@ -141,15 +141,11 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void CamouflageHidesACreatureLyingStillBesideAWallUntilItSwims()
+        public void CamouflageHidesACreatureLyingStillBesideTheMapsRockUntilItSwims()
         {
-            LoadMap(false);
-            LivingEntity octopus = Creature("Octopus", Floor);
+            Transform rock = LoadMap(false).GetComponentsInChildren<BoxCollider>().Single(c => c.name == "Rock").transform;
+            LivingEntity octopus = Creature("Octopus", new Vector3(rock.position.x - 1.5f, Floor.y, rock.position.z));
             octopus.Stunned = true;
-            GameObject wall = Make("Rock");
-            wall.layer = 8;
-            wall.transform.position = Floor + Vector3.right * 1.2f;
-            wall.AddComponent<BoxCollider>();
 
             StepUntil(() => octopus.Invisible, 600);
             Assert.True(octopus.PassiveValue >= 0.9f);

@@ -7,6 +7,7 @@ using Assets.Code;
 using Assets.Code.GameLogic.Net;
 using Assets.Code.GameLogic.Net.Packets;
 using Assets.Code.GameLogic.Things.Actions;
+using Assets.Code.GameLogic.Things.Crabs;
 using Assets.Code.GameLogic.UI.Dialogues;
 using Assets.Code.GameLogic.UI.Dialogues.ServerSelect;
 using Assets.Code.GameLogic.UI.Server;
@@ -133,14 +134,18 @@ namespace Game.Tests
             Assert.Equal(string.Empty, mapped());
         }
 
-        /// <summary> Opens the server list, selects its row and clicks Join. </summary>
-        static void JoinFromTheServerList()
+        /// <summary> Opens the server list, clicks Join before a row is picked, then selects its row and clicks Join. </summary>
+        void JoinFromTheServerList()
         {
             Dialogue.ShowServerList();
             Step();
             var list = UnityEngine.Object.FindObjectOfType<ServerList>();
+            tk2dUIItem join = list.GetComponentsInChildren<tk2dUIItem>().Single(i => i.SendMessageOnClickMethodName == "Join");
+            Click(join);
+            Step();
+            Assert.DoesNotContain("[Label] Connecting...", ConsoleText);
             Click(list.GetComponentInChildren<ServerSelectItem>());
-            Click(list.GetComponentsInChildren<tk2dUIItem>().Single(i => i.SendMessageOnClickMethodName == "Join"));
+            Click(join);
         }
 
         [Fact]
@@ -162,6 +167,26 @@ namespace Game.Tests
             StepUntil(() => ConsoleText.Contains("[Label] Could not connect to 127.0.0.1"));
             Step();
             Assert.False(Player.Exists);
+            Assert.Single(ConsoleText.Split('\n'), line => line.Contains("Could not connect"));
+            AssertCleanLog();
+        }
+
+        [Fact]
+        public void AClientThatFinishesLoadingGetsEveryThingButTheEvilKingsScepter()
+        {
+            Server server = StartServer();
+            LivingEntity king = Creature("EvilKingCrab", new Vector3(50f, -49f, 50f));
+            Step();
+            Assert.Contains(Map.Instance.ActiveThings, t => t is KingScepter);
+            int[] ids = Map.Instance.ActiveThings.Where(t => t != null && !(t is KingScepter)).Select(t => t.ID).ToArray();
+            Assert.Contains(king.ID, ids);
+
+            var (_, peer) = Join(server, "Tester", 3);
+            foreach (int id in ids)
+            {
+                peer.Await<ThingInitPacket>(p => p.id == id);
+            }
+            AssertCleanLog();
         }
 
         [Fact]

@@ -21,7 +21,7 @@ namespace Assets.Code.GameLogic.Net.Packets
         {
             foreach (var i in Map.Instance.ActiveThings)
             {
-                if (i != null)
+                if (i != null && !(i is GameLogic.Things.Crabs.KingScepter))
                 {
                     ThingInitPacket c = new ThingInitPacket(i);
                     client.AddPacket(c);
