@@ -154,10 +154,12 @@ namespace UnityEngine
                         if (!IsDynamic(b.Body))
                         {
                             Stop(a.Body, normal, depth);
+                            a.Shape = a.Collider.GetShape();
                         }
                         else if (!IsDynamic(a.Body))
                         {
                             Stop(b.Body, -normal, depth);
+                            b.Shape = b.Collider.GetShape();
                         }
                     }
                 }
@@ -196,6 +198,7 @@ namespace UnityEngine
         }
 
         // A dynamic body against what does not move: out of the overlap along the normal, and no velocity into it.
+        // Its shape is taken again after, so that its next contacts in a corner see where it was moved.
         private static void Stop(Rigidbody body, Vector3 normal, float depth)
         {
             body.transform.position += normal * depth;

@@ -253,17 +253,21 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheMapsWallHoldsAFishThatSwimsIntoIt()
+        public void TheMapsWallsHoldAFishSwimmingIntoThemAndACrabDrivenIntoTheFarCorner()
         {
             LoadMap(false);
             LivingEntity fish = Creature("Goldfish", new Vector3(1f, -20f, 50f));
+            LivingEntity crab = Creature("RedCrab", new Vector3(98f, -20f, 98f));
             Step();
-            for (int i = 0; i < 10; i++)
+            for (int i = 0; i < 40; i++)
             {
                 fish.rigidbody.velocity = Vector3.left * 30f;
+                crab.rigidbody.velocity = new Vector3(5f, 0f, 5f);
                 Step();
             }
             Assert.InRange(fish.transform.position.x, 0f, 1f);
+            Assert.InRange(crab.transform.position.x, 99f, 100f);
+            Assert.InRange(crab.transform.position.z, 99f, 100f);
         }
 
         [Fact]

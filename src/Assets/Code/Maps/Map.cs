@@ -165,7 +165,7 @@ namespace Assets.Code.Maps
 
             BoxCollider colliderF = Root.gameObject.AddComponent<BoxCollider>();
             colliderF.size = new Vector3(size.x * 2f, 200, size.y);
-            colliderF.center = new Vector3(0f, 0f, (size.y + size.y / 2f));
+            colliderF.center = new Vector3(size.x / 2f, 0f, (size.y + size.y / 2f));
         }
 
 
