@@ -35,8 +35,8 @@ namespace Assets.Code.GameLogic.UI.Dialogues.ServerSelect
 
         /// <summary>
         /// Connects to the selected row's server on the TCP port setting and logs in once connected;
-        /// the server's answer closes the dialogues. Nothing happens until a row is picked. Player.Connect may report at once, so the
-        /// handlers come first.
+        /// the server's answer closes the dialogues. Nothing happens until a row is picked. Player.Connect
+        /// may report at once, so the handlers come first.
         /// </summary>
         void Join()
         {
