@@ -3,6 +3,9 @@ using UnityEngine;
 
 public class Killzone : MonoBehaviour {
     private void OnTriggerEnter( Collider other ) {
+        if ( other.attachedRigidbody == null ) {
+            return;
+        }
         var thing = other.attachedRigidbody.GetComponent<ActiveThing>();
         if ( thing != null ) {
             var entity = thing as LivingEntity;

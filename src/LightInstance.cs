@@ -4,13 +4,13 @@ using Graphics = Assets.Code.GameLogic.UI.Settings.Graphics;
 public class LightInstance : MonoBehaviour {
     void Start() {
 
-        // At start lights stay on for quality above 0, but later changes need quality above 1.
+        // Lights stay on for quality above 0, at start and on later changes.
         gameObject.SetActive( Graphics.Quality > 0 );
         Graphics.OnQualityChange += QualityCHange;
     }
 
     private void QualityCHange( int obj ) {
-        gameObject.SetActive( obj>1 );
+        gameObject.SetActive( obj>0 );
     }
 
     void OnDestroy() {

@@ -38,7 +38,7 @@ public class NPCSpawn : Assets.Code.Thing
 				Map.Instance.NpcSpawns.Add(this);
 			}
 
-			Map.Instance.NpcSpawns.Remove(null);
+			Map.Instance.NpcSpawns.RemoveAll(s => s == null);
 		}
 	}
 

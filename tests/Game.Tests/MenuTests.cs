@@ -298,7 +298,7 @@ namespace Game.Tests
             Assert.True(light.gameObject.activeSelf);
             Assert.Matches(@"\[FPS\] FPS: (49|50)\b", ConsoleText);
             Click(Make("Apply").AddComponent<ApplyVideoSettingsButton>(), "ApplyVideoSettings");
-            Assert.False(light.gameObject.activeSelf);
+            Assert.True(light.gameObject.activeSelf);
             Graphics.Set(Graphics.Setting.DISPLAY_FPS, 0f);
             Assert.False(fps.gameObject.activeSelf);
         }
@@ -486,6 +486,10 @@ namespace Game.Tests
             var eyeMaterials = eyes.Select(e => e.GetComponent<MeshRenderer>().sharedMaterial).Distinct();
             Assert.NotSame(eyeMaterial, Assert.Single(eyeMaterials));
             Assert.False(fish.SprintRender.PS.emission.enabled);
+
+            // The reflection probes stay on a change to quality 3, as at start.
+            Graphics.Quality = 3;
+            Assert.True(reflections.gameObject.activeSelf);
         }
 
         // ---- Steam ----

@@ -59,6 +59,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ARandomSpawnSearchEndsWhenNoGroundLiesUnderTheArea()
+        {
+            Map map = LoadMap(false);
+            foreach (Collider ground in map.GetComponentsInChildren<Collider>().Where(c => c.gameObject.layer == 8))
+            {
+                ground.gameObject.layer = 0;
+            }
+            // On another thread, so a search that never ends fails the test instead of hanging the run.
+            var search = System.Threading.Tasks.Task.Run(() => map.GetComponent<NpcGenerator>().GetRandomTerrainSpawn());
+            Assert.True(search.Wait(10000));
+            Assert.Null(search.Result.collider);
+        }
+
+        [Fact]
         public void EatingGivesTheComputedGainsAndALevelThatGrowsTheFish()
         {
             LoadMap(false);

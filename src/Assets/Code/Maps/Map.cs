@@ -47,10 +47,9 @@ namespace Assets.Code.Maps
         [SerializeField]
         Thing[] _things = new Thing[4096];
         /// <summary>
-        /// Per-ID request cooldowns in seconds. There are only 2048 entries, so NETRequestThing
-        /// ignores IDs from 2048 to 4095.
+        /// Per-ID request cooldowns in seconds, one for each slot of _things.
         /// </summary>
-        float[] _NETRequestedThings = new float[2048];
+        float[] _NETRequestedThings = new float[4096];
 
         /// <summary> Lightweight activecomponent list </summary>
         public List<ActiveThing> ActiveThings = new List<ActiveThing>();
@@ -210,9 +209,10 @@ namespace Assets.Code.Maps
 
         public void Remove(Thing thing)
         {
-            if (this._things.Length < thing.ID || thing.ID == -1)
+            if (thing.ID < 0 || thing.ID >= this._things.Length)
             {
                 Debug.LogError("removing thing with wrong id: " + thing.ID);
+                return;
             }
 
             // OnRemove runs while the thing still occupies its slot.

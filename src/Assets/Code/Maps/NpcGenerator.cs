@@ -120,7 +120,7 @@ namespace Assets.Code.Maps
             }
             RaycastHit hit;
             Physics.Raycast(new Vector3(UnityEngine.Random.Range(StartVector.x, EndVector.x), 10, UnityEngine.Random.Range(StartVector.z, EndVector.z)), Vector3.down, out hit, 500, 1 << 8);
-            while (hit.collider == null)
+            for (int i = 0; hit.collider == null && i < 100; i++)
             {
                 Physics.Raycast(new Vector3(UnityEngine.Random.Range(StartVector.x, EndVector.x), 10, UnityEngine.Random.Range(StartVector.z, EndVector.z)), Vector3.down, out hit, 500, 1 << 8);
             }

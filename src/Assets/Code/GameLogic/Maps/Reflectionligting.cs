@@ -28,7 +28,7 @@ namespace Assets.Code.GameLogic.Maps
 
         void QualityCHange(int obj)
         {
-            gameObject.SetActive(obj > 3);
+            gameObject.SetActive(obj >= 3);
         }
 
         void OnEnable()
