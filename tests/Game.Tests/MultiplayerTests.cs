@@ -92,9 +92,10 @@ namespace Game.Tests
 
         /// <summary>
         /// Behind the check: the client is made and added as ConnectionManager does, named as LoginPacket
-        /// names it, and has loaded the map (LoadingFinishedPacket), as after an accepted login.
+        /// names it, and has loaded the map (LoadingFinishedPacket), as after an accepted login;
+        /// whileLoading runs on the main thread as the packet goes.
         /// </summary>
-        (Client, Peer) Join(Server server, string name, ulong id)
+        (Client, Peer) Join(Server server, string name, ulong id, Action<Client> whileLoading = null)
         {
             var (near, far) = SocketPair();
             var client = (Client)server.GetFreeServerClient(far);
@@ -104,6 +105,7 @@ namespace Game.Tests
             var peer = new Peer();
             peer.Connection = new ConnectionHandler(near, peer);
             peer.Send(new LoadingFinishedPacket());
+            whileLoading?.Invoke(client);
             StepUntil(() => client.HasLoadedMap);
             return (client, peer);
         }
@@ -181,7 +183,18 @@ namespace Game.Tests
             int[] ids = Map.Instance.ActiveThings.Where(t => t != null && !(t is KingScepter)).Select(t => t.ID).ToArray();
             Assert.Contains(king.ID, ids);
 
-            var (_, peer) = Join(server, "Tester", 3);
+            // creatures spawn and die on the main thread while the client finishes loading: the map
+            // is sent on the next frame, not meanwhile
+            var (_, peer) = Join(server, "Tester", 3, client =>
+            {
+                var clock = System.Diagnostics.Stopwatch.StartNew();
+                while (clock.ElapsedMilliseconds < 300)
+                {
+                    Creature("Goldfish", Spot).Remove();
+                    System.Threading.Thread.Sleep(1);
+                }
+                Assert.False(client.HasLoadedMap);
+            });
             foreach (int id in ids)
             {
                 peer.Await<ThingInitPacket>(p => p.id == id);
@@ -341,6 +354,15 @@ namespace Game.Tests
             udp.Send(update.ToArray(), update.Length, from);
             StepUntil(() => fish.IsSwimming && Vector3.Distance(fish.Interpolator.NextPosition, new Vector3(60f, -10f, 40f)) < 0.02f);
 
+            // a death in an update is taken on the main thread
+            int deathThread = 0;
+            prey.OnDeath += () => deathThread = Environment.CurrentManagedThreadId;
+            update = new ByteStream();
+            new ThingUpdatePacket { id = 8, position = prey.transform.position, IsDead = true }.Serialize(update);
+            udp.Send(update.ToArray(), update.Length, from);
+            StepUntil(() => deathThread != 0);
+            Assert.Equal(Environment.CurrentManagedThreadId, deathThread);
+
             server.Send(new ThingActionPacket { id = 7, a = ThingAction.Type.Bite, start = true });
             StepUntil(() => fish.Action != null);
 
@@ -374,6 +396,12 @@ namespace Game.Tests
 
             server.Send(new PingPacketForPlayer(new PingPacketForServer { time = DateTime.UtcNow.Ticks - 5000 * TimeSpan.TicksPerMillisecond }));
             StepUntil(() => Player.Instance.Ping >= 5000);
+
+            // the server drops the connection: the player is told once and dropped
+            accepted.Close();
+            System.Threading.Thread.Sleep(50);
+            StepUntil(() => !Player.Exists);
+            Assert.Single(ConsoleText.Split('\n'), line => line.Contains("Disconnected"));
         }
     }
 }

@@ -179,10 +179,11 @@ namespace Assets.Code.GameLogic.Net
                     if (r.Next(100) < 30)
                         SendToServer(new Packets.PingPacketForServer());
                 }
-                else
+                else if (ServerConnection != null)
                 {
                     // The disconnect cleanup touches Unity objects and scenes, so it is queued
-                    // through RunOnUnity.RunFrame.
+                    // through RunOnUnity.RunFrame, once: the connection is dropped here.
+                    ServerConnection = null;
                     RunOnUnity.RunFrame(() =>
                     {
                     CurrentConnectionDialogue = Dialogue.ShowOk("Disconnected");
@@ -238,6 +239,8 @@ namespace Assets.Code.GameLogic.Net
             base.OnDestroy();
             if (UDPServerConnection != null)
                 UDPServerConnection.Dispose();
+            if (tcpSocket != null)
+                tcpSocket.Close();
         }
 
         public void StartConnectingUDP(ulong myClientID, ushort gameUdpPort)

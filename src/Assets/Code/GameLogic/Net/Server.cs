@@ -424,6 +424,7 @@ namespace Assets.Code.GameLogic.Net
 				{
 					Clients.Remove(i);
 				}
+				ClientsToremove.Clear();
 			}
 
 			// Flushes once, after every update for this step has been queued.

@@ -19,15 +19,18 @@ namespace Assets.Code.GameLogic.Net.Packets
 
         public override void Execute(Client client)
         {
-            foreach (var i in Map.Instance.ActiveThings)
+            RunOnUnity.RunFrame(() =>
             {
-                if (i != null && !(i is GameLogic.Things.Crabs.KingScepter))
+                foreach (var i in Map.Instance.ActiveThings)
                 {
-                    ThingInitPacket c = new ThingInitPacket(i);
-                    client.AddPacket(c);
+                    if (i != null && !(i is GameLogic.Things.Crabs.KingScepter))
+                    {
+                        ThingInitPacket c = new ThingInitPacket(i);
+                        client.AddPacket(c);
+                    }
                 }
-            }
-            client.HasLoadedMap = true;
+                client.HasLoadedMap = true;
+            });
         }
     }
 }

@@ -26,6 +26,7 @@ namespace Assets.Code.GameLogic.Net.Packets
             {
                 Debug.LogError("Missing ResourceReference on: " + thing.name);
                 Application.Quit();
+                return;
             }
 
             reference = refe.path;

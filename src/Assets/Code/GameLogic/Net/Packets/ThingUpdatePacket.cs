@@ -81,51 +81,54 @@ namespace Assets.Code.GameLogic.Net.Packets
 
 		public override void Execute()
 		{
-			if (Map.Instance == null)
-				return;
+			RunOnUnity.RunFrame(() =>
+			{
+				if (Map.Instance == null)
+					return;
 			
 
-			// A thing this side does not know yet is requested from the server, and this update is
-			// dropped.
-			ActiveThing thing = Map.Instance.Things[id] as ActiveThing;
+				// A thing this side does not know yet is requested from the server, and this update is
+				// dropped.
+				ActiveThing thing = Map.Instance.Things[id] as ActiveThing;
 
-			if (thing == null)
-			{
-				Map.Instance.NETRequestThing(id);
-				return;
-			}
-
-			NetworkInterpolator n = thing.Interpolator;
-			if (n == null)
-				return;
-
-			n.NextPosition = this.position;
-			n.Rotation = this.rotation;
-
-			if(thing is LivingEntity)
-			{
-				LivingEntity entity = thing as LivingEntity;
-
-				// The local player's own creature keeps its own swim, sprint and death state, but
-				// its position and rotation still follow the server.
-				if(!entity.IsMyPlayer)
+				if (thing == null)
 				{
-					entity.IsSwimming = IsSwimming;
-					entity.IsSprinting = IsSprinting;
+					Map.Instance.NETRequestThing(id);
+					return;
+				}
 
-					// OnDeath fires only on the change to dead, not on every packet.
-					if (entity.Dead != IsDead)
+				NetworkInterpolator n = thing.Interpolator;
+				if (n == null)
+					return;
+
+				n.NextPosition = this.position;
+				n.Rotation = this.rotation;
+
+				if(thing is LivingEntity)
+				{
+					LivingEntity entity = thing as LivingEntity;
+
+					// The local player's own creature keeps its own swim, sprint and death state, but
+					// its position and rotation still follow the server.
+					if(!entity.IsMyPlayer)
 					{
-						entity.Dead = IsDead;
+						entity.IsSwimming = IsSwimming;
+						entity.IsSprinting = IsSprinting;
 
-						if (IsDead)
+						// OnDeath fires only on the change to dead, not on every packet.
+						if (entity.Dead != IsDead)
 						{
-							if (entity.OnDeath != null)
-								entity.OnDeath();
+							entity.Dead = IsDead;
+
+							if (IsDead)
+							{
+								if (entity.OnDeath != null)
+									entity.OnDeath();
+							}
 						}
 					}
 				}
-			}
+			});
 		}
 	}
 }
