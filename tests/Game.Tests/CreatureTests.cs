@@ -1,8 +1,11 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Assets.Code;
+using Assets.Code.GameLogic;
 using Assets.Code.GameLogic.Things.Actions;
 using Assets.Code.GameLogic.Things.Crabs;
+using Assets.Code.GameLogic.Things.Extensions;
 using Assets.Code.GameLogic.UI.Settings;
 using Assets.Code.Things;
 using Assets.Code.UI.Extensions;
@@ -14,7 +17,8 @@ namespace Game.Tests
 {
     /// <summary>
     /// The creatures of the NPCS folder: the crabs and their claw, the bite of a fish in Simulation
-    /// mode, the abilities' rules and the crab achievements.
+    /// mode, the abilities' rules, what a creature sees, a Nilin's counterattack, an octopus's eyes
+    /// and wounds, and the crab achievements.
     /// </summary>
     public class CreatureTests : GameTest
     {
@@ -113,6 +117,66 @@ namespace Game.Tests
             Assert.Equal(Fish("Browurag").AttackSpeed * 2f, enraged.AttackSpeed, 3);
             Assert.Equal(Fish("Piranha").DamageStat + thirsty.PassiveValue, thirsty.DamageStat, 5);
             Assert.True(Vector3.Dot(thirsty.rigidbody.velocity, (prey.Position - thirsty.Position).normalized) > 4f * thirsty.Scale);
+            AssertCleanLog();
+        }
+
+        [Fact]
+        public void TheViewTakesInWhatIsAheadAndDropsWhatIsGone()
+        {
+            LoadMap(false);
+            LivingEntity watcher = Creature("Goldfish", Spot);
+            watcher.Stunned = true;
+            // It faces about +z; its view's sphere lies 0.4 of the range ahead, so 0.8 of the range
+            // ahead is inside it and 0.8 behind is not.
+            Vector3 reach = Vector3.forward * watcher.GroupRange * 0.8f;
+            LivingEntity ahead = Creature("Pike", Spot + reach);
+            LivingEntity behind = Creature("Pike", Spot - reach);
+            ahead.Stunned = behind.Stunned = true;
+            Step(40);
+            Assert.Contains(ahead, watcher.View.thingsIn);
+            Assert.DoesNotContain(behind, watcher.View.thingsIn);
+
+            // A thing destroyed in the list is dropped from it.
+            Object.Destroy(ahead.gameObject);
+            Step(40);
+            Assert.DoesNotContain(watcher.View.thingsIn, t => t == null);
+            AssertCleanLog();
+        }
+
+        [Fact]
+        public void ANilinFightsBackOnlyAgainstAMuchSmallerAttacker()
+        {
+            LoadMap(false);
+            LivingEntity nilin = Creature("Nilin", Spot);
+            LivingEntity attacker = Creature("Goldfish", Spot + Vector3.right * 5f);
+            Step();
+            attacker.Scale = nilin.Scale;
+            attacker.DealDamage(nilin, 0.01f);
+            Assert.Equal(LivingEntity.State.Escaping, nilin.state);
+            attacker.Scale = nilin.Scale / 2f;
+            attacker.DealDamage(nilin, 0.01f);
+            Assert.Equal(LivingEntity.State.Killing, nilin.state);
+            Assert.Same(attacker, nilin.TargetToEat);
+            AssertCleanLog();
+        }
+
+        [Fact]
+        public void AnOctopusEyeTiltsBackWithItsAngerAndArrowKeysLeaveItsWoundsAlone()
+        {
+            LoadMap(false);
+            LivingEntity octopus = Creature("Octopus", InGameCamera.Instance.transform.position + Vector3.forward * 2f);
+            octopus.Stunned = true;
+            // Near the camera it turns to high detail, which shows its wounds, within 2 seconds.
+            Step(120);
+            Press(KeyCode.LeftArrow);
+            var wounds = (System.Collections.IList)typeof(DecalRenderer).GetField("m_DecalProjectors", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(octopus.WoundDecals);
+            Assert.Empty(wounds);
+
+            Transform eye = octopus.GetEyes[0].transform;
+            Quaternion rest = eye.localRotation;
+            octopus.Anger = 1f;
+            Step(400);
+            Assert.InRange(Quaternion.Angle(rest, eye.localRotation), 0f, 1f);
             AssertCleanLog();
         }
 

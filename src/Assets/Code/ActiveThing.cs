@@ -262,7 +262,7 @@ namespace Assets.Code
             if (Vector3.Distance(headPoint, Position) > 0.01f||Vector3.Distance(Rotation, headRotation)>5f)
             {
                 WasUpdate = true;
-                Position = headPoint+rigidbody.velocity*.03f;
+                Position = headPoint;
                 Rotation = headRotation;
                 Forward = transform.forward;
             }

@@ -1207,7 +1207,7 @@ namespace Assets.Code
 				{
 					IsSprinting = true;
 				}
-				if (UnityEngine.Random.Range(0, 100) > 99.8)
+				if (UnityEngine.Random.Range(0f, 100f) > 99.8f)
 				{
 					TargetToEat = null;
 					return;
@@ -1251,11 +1251,11 @@ namespace Assets.Code
 				}
 				else
 				{
-					if (magnitude > 2f * Scale && Energy > 90f)
+					if (magnitude > 2f * Scale && Energy > 0.9f)
 					{
 						IsSwimming = true;
 					}
-					else if (Energy < 20f)
+					else if (Energy < 0.2f)
 					{
 						IsSwimming = true;
 					}

@@ -116,7 +116,7 @@ namespace Assets.Code.Things
                     // The target blend is 0.25 plus Magnitude / MovemSpeed², plus 0.5 while
                     // sprinting. SwimSpeed eases toward it at 5 per second.
                     float swimAnim = IsSwimming ? .25f + (Magnitude / MovemSpeed / MovemSpeed) + (IsSprinting ? .5f : 0) : 0  ;
-                    SwimSpeed += (swimAnim - SwimSpeed) * Time.deltaTime * 5f;
+                    SwimSpeed += (swimAnim - SwimSpeed) * updateTime * 5f;
                     Animation.Blend("Idle", 1f - SwimSpeed);
                     Animation.Blend("Swim", SwimSpeed);
                     Animation["Swim"].speed = 1 + (SwimSpeed / (3 + (Scale * 5))) + (IsSprinting ? .8f : 0);
@@ -162,9 +162,9 @@ namespace Assets.Code.Things
 
         }
         /// <summary>
-        /// Grouping needs MakeGroups, no current group, a non-corridor map and a 3% roll. Each
-        /// visible fish of exactly the same type either starts a group with this fish or takes it
-        /// in. The group size is not capped here.
+        /// Grouping needs MakeGroups, no current group, a non-corridor map and a 3% roll. The first
+        /// other visible fish of exactly the same type either starts a group with this fish or
+        /// takes it in. The group size is not capped here.
         /// </summary>
         protected virtual void FindGroupBigDistance()
         {
@@ -179,7 +179,7 @@ namespace Assets.Code.Things
                         for (int i = 0; i < used.Count; i++)
                         {
                             Fish fish = used[i] as Fish;
-                            if (fish != null)
+                            if (fish != null && fish != this)
                             {
                                 if (fish.GetType() == GetType())
                                 {
@@ -191,6 +191,7 @@ namespace Assets.Code.Things
                                     {
                                         fish.Group.AddLivingEntity(this);
                                     }
+                                    break;
                                 }
                             }
                         }       

@@ -31,7 +31,7 @@ namespace Assets.Code.Things.Extensions
         {
             if (Application.isPlaying)
             {
-                // At start this requires quality above 1, but later changes require above 3.
+                // Eyes run at quality above 1, at start and on later changes.
                 enabled = Graphics.Quality > 1;
                 Graphics.OnQualityChange += ReQualtiy;
 
@@ -85,12 +85,16 @@ namespace Assets.Code.Things.Extensions
 
         private void ReQualtiy(int obj)
         {
-            enabled = obj > 3;
+            enabled = obj > 1;
         }
 
         private void OnDestroy()
         {
             Graphics.OnQualityChange -= ReQualtiy;
+            if (materialIsMine && _customMaterial != null)
+            {
+                Destroy(_customMaterial);
+            }
         }
 
         void Update()
@@ -101,10 +105,11 @@ namespace Assets.Code.Things.Extensions
             }
             else
             {
-                var EulersNew = Quaternion.Lerp(transform.localRotation, Quaternion.Euler(defaultEulers + new Vector3(0, 0, Main.Anger * 45)), Time.deltaTime * 5);
-                // Rotation is written only when it moved over 1 degree, which avoids tiny
-                // transform writes.
-                if (Quaternion.Angle(rotation, EulersNew) > 1)
+                var target = Quaternion.Euler(defaultEulers + new Vector3(0, 0, Main.Anger * 45));
+                var EulersNew = Quaternion.Lerp(transform.localRotation, target, Time.deltaTime * 5);
+                // Rotation is written only while over 1 degree from its target, which avoids tiny
+                // transform writes at rest.
+                if (Quaternion.Angle(rotation, target) > 1)
                 {
                     transform.localRotation = rotation = EulersNew;
                 }

@@ -61,9 +61,10 @@ namespace Assets.Code.GameLogic.Things.Extensions
             
         }
 
+#if UNITY_EDITOR
         void Update()
         {
-            // For debugging: the arrow keys add projectors at this transform
+            // For debugging in the editor: the arrow keys add projectors at this transform
             if (Input.GetKeyDown(KeyCode.LeftArrow))
             {
                 AddProjector(-Vector3.right, transform.position, Vector3.one, Vector3.up);
@@ -82,6 +83,7 @@ namespace Assets.Code.GameLogic.Things.Extensions
                 AddProjector(-Vector3.up, transform.position, Vector3.one, Vector3.forward);
             }
         }
+#endif
 
         // Clear the mesh and projectors
         void Clear()

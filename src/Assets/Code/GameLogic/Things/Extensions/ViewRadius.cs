@@ -63,7 +63,7 @@ namespace Assets.Code.GameLogic.Things.Extensions
                         }
                         else
                         {
-                            thingsIn.Remove(null);
+                            thingsIn.RemoveAt(i);
                             break;
                         }
                     }
@@ -74,9 +74,9 @@ namespace Assets.Code.GameLogic.Things.Extensions
                         {
                             if (thing != Main && !thing.Invisible)
                             {
-                                // The enter test measures from the creature itself, not the
-                                // shifted centre used for leaving.
-                                if (Vector3.Distance(thing.Position, Main.Position) < Main.GroupRange)
+                                // The enter test uses the same shifted centre as the leave
+                                // test, so a thing let in is not dropped on the next tick.
+                                if (Vector3.Distance(thing.Position, Main.Position + Main.Forward*Main.GroupRange*.4f) < Main.GroupRange)
                                 {
                                     if (!thingsIn.Contains(thing))
                                     {

@@ -14,9 +14,12 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
     {
         public override void TakeDamage(float damage, LivingEntity Attacker)
         {
-            // The base may already switch to Killing; the stricter check below can overwrite it
-            // with the same attacker.
+            // The base predator's counterattack is taken back, so only the stricter check below
+            // switches to Killing.
+            var target = TargetToEat;
             base.TakeDamage(damage, Attacker);
+            state = State.Escaping;
+            TargetToEat = target;
             // Only retaliates while above one third of max health and not scared.
             if (Health > MaxHealth / 3f && state != State.Scared)
             {

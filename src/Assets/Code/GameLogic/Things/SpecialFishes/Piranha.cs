@@ -107,8 +107,10 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
                             {
                                 v.state = State.Escaping;
                                 v.TargetToEscape = other;
-                                // This runs once for each member that gets switched.
-                                OnGotScared();
+                                // Each switched member turns away from the threat.
+                                Piranha p = v as Piranha;
+                                if (p != null)
+                                    p.OnGotScared();
                             }
                     return ret;
                 }

@@ -24,7 +24,7 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
             // The ray is cast on a randomly jittered heading at a chance that scales with game
             // speed. Its length grows with size and speed, e.g. scale 2 at magnitude 3 reaches 9
             // units.
-            if (Random.Range(0f, 100f) < 70f * Gameplay.Speed && Physics.Raycast(new Ray(Position, Forward + new Vector3(Random.Range(-1, 1), Random.Range(-1, 1), Random.Range(-1, 1))), out hit, 2.5f*Scale + 1f + Magnitude, 256))
+            if (Random.Range(0f, 100f) < 70f * Gameplay.Speed && Physics.Raycast(new Ray(Position, Forward + new Vector3(Random.Range(-1f, 1f), Random.Range(-1f, 1f), Random.Range(-1f, 1f))), out hit, 2.5f*Scale + 1f + Magnitude, 256))
             {
                 Vector3 normal = hit.normal;
                 

@@ -29,8 +29,8 @@ namespace Assets.Code.GameLogic.Things.Abilities.Extensions.Passives
 
             e.OnFixedUpdate += f =>
             {
-                     // Not capped, so the charge keeps growing between hits and scales the bleed
-                     // damage.
+                     // PassiveValue caps the charge at 1, so it is full after 5 seconds without a
+                     // hit.
                      e.PassiveValue += f/5f;
             };
         }

@@ -3,8 +3,8 @@ using UnityEngine;
 namespace Assets.Code.GameLogic.Things.Abilities.Extensions.Passives
 {
     /// <summary>
-    /// Each hit on a living entity, and each hit taken, adds 0.2; it falls 0.1 per second with no
-    /// floor or cap.
+    /// Each hit on a living entity, and each hit taken, adds 0.2; it falls 0.1 per second, kept
+    /// within 0..1 by PassiveValue.
     /// </summary>
     public class Rage : Passive
     {
