@@ -26,7 +26,7 @@ public class SpectateButton : MonoBehaviour
             Assets.Code.GameLogic.InGameCamera.Instance.gameObject.AddComponent<SpectateController>();
         }
 
-        if (Assets.Code.PlayerController.Instance != null)
+        if (Assets.Code.PlayerController.Instance != null && Assets.Code.PlayerController.Instance.CurrentLivingEntity != null)
         {
             // The damage of 1e9 is meant to exceed any health value, and the entity is passed as
             // its own damage source.

@@ -119,10 +119,7 @@ public class SteamStatsAndAchievements : MonoBehaviour
 
         // Level awards are granted only offline: never while a player exists on the network or a
         // server is running.
-        if(Player.Exists || Server.Active)
-            return;
-
-        if (Gameplay.Instance.GameMode == Gameplay.Mode.Crab_madness && PlayerController.Instance != null)
+        if (!Player.Exists && !Server.Active && Gameplay.Instance.GameMode == Gameplay.Mode.Crab_madness && PlayerController.Instance != null)
         {
             var p = PlayerController.Instance.CurrentLivingEntity;
             if (p != null)

@@ -277,6 +277,22 @@ namespace Game.Tests
             Assert.Contains("[LockedText] Requires achievement:\n" + SteamStatsAndAchievements.GetName(Achievement.ACH_CONQUEROR_CRAB), ConsoleText);
         }
 
+        [Fact]
+        public void APickerRebuiltShorterKeepsItsChoiceInTheList()
+        {
+            LoadMap();
+            var filter = Object.FindObjectOfType<FishSelectFilterButton>();
+            Click(filter);
+            Step();
+            // The template, then a button for each creature.
+            var buttons = filter.parentSlider.gameObject.GetComponentsInChildren<FishSelectButton>(true);
+            filter.OnClicked(buttons.Last());
+            Map.Instance.ActiveSpawns.Remove(buttons.Last().ThisLivingEntity);
+            Click(filter);
+            Assert.Equal(buttons.Length - 3, filter.Selected);
+            AssertCleanLog();
+        }
+
         // ---- settings ----
         [Fact]
         public void GraphicsAndControlsAreKeptAcrossARestartAndApplied()
@@ -337,6 +353,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheChatListOpensAtItsRestPosition()
+        {
+            var chat = Build<ChatInterfaces>("Chat", c =>
+            {
+                c.container = Make("Messages", c.gameObject).transform;
+                c.container.localPosition = Vector3.up * 3f;
+                c.Example = Make("Line", c.gameObject).AddComponent<tk2dTextMesh>();
+            });
+            Step();
+            chat.gameObject.SetActive(true);
+            Assert.Equal(Vector3.up * 3f, chat.container.localPosition);
+        }
+
+        [Fact]
         public void AConnectedClientSendsTheChatLineAsAClientChatPacket()
         {
             var (socket, server) = SocketPair();
@@ -385,6 +415,7 @@ namespace Game.Tests
             var sheet = Build<FishDescription>("Description", Fill);
             Assert.False(sheet.gameObject.activeSelf);
             FishDescription.Instance.Entity = Fish("Pike");
+            Assert.True(sheet.gameObject.activeSelf);
             Assert.Contains("[_nameLabel] Pike", ConsoleText);
             Assert.Contains("[_speed] 2m/s", ConsoleText);
             Assert.Contains("[_size3] 0.8m", ConsoleText);
@@ -512,6 +543,12 @@ namespace Game.Tests
             // One dialogue each: the achievement already achieved is not unlocked again.
             Assert.Single(Regex.Matches(ConsoleText, @"\[Label\] ACH_CRAB_LV5"));
             Assert.Single(Regex.Matches(ConsoleText, @"\[Label\] ACH_CRAB_LV10"));
+            // An award granted while networked is stored too.
+            Make("Player").AddComponent<Player>();
+            int seen = ConsoleText.Length;
+            SteamStatsAndAchievements.Achieve(Achievement.ACH_CRAB_LV10);
+            Step(3);
+            Assert.Contains("StoreStats - success", ConsoleText.Substring(seen));
         }
 
         // ---- audio ----

@@ -27,7 +27,7 @@ namespace Assets.Code.UI.Extensions
 
         /// <summary>
         /// Animations run at 2 divided by timeScale, so they look the same speed when the game is
-        /// slowed; a timeScale of 0 would give infinite speed.
+        /// slowed; a timeScale of 0 keeps the speed at 2.
         /// </summary>
         void OnEnable()
         {
@@ -35,11 +35,11 @@ namespace Assets.Code.UI.Extensions
             {
                 if (Animation["Swim"] != null)
                 {
-                    Animation["Swim"].speed = 2 / Time.timeScale;
+                    Animation["Swim"].speed = Time.timeScale > 0 ? 2 / Time.timeScale : 2;
                 }
                 if (Animation["Idle"] != null)
                 {
-                    Animation["Idle"].speed = 2 / Time.timeScale;
+                    Animation["Idle"].speed = Time.timeScale > 0 ? 2 / Time.timeScale : 2;
                 }
             }
         }

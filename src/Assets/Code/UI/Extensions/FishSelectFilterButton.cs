@@ -164,8 +164,8 @@ namespace Assets.Code.UI.Extensions
                             go.GetComponent<Animation>().Play("Idle");
                             // The playback speed divides out timeScale, so the idle animation
                             // plays at normal speed even when the game is slowed; a timeScale of 0
-                            // gives an infinite speed.
-                            go.GetComponent<Animation>()["Idle"].speed = 1f / Time.timeScale;
+                            // keeps the normal speed.
+                            go.GetComponent<Animation>()["Idle"].speed = Time.timeScale > 0 ? 1f / Time.timeScale : 1f;
                             fishSelectButton.Animation = go.GetComponent<Animation>();
 
                             if (spawn is Crab)
@@ -216,9 +216,11 @@ namespace Assets.Code.UI.Extensions
 
             this.exampleButton.gameObject.SetActive(false);
 
-            // RefreshDetails indexes Buttons[Selected], so it must not run on an empty list.
+            // RefreshDetails indexes Buttons[Selected], so it must not run on an empty list, and a
+            // list rebuilt shorter keeps Selected inside it.
             if (this.Buttons.Count > 0)
             {
+                this.Selected = Math.Min(this.Selected, this.Buttons.Count - 1);
                 this.RefreshDetails();
             }
         }
@@ -392,6 +394,7 @@ namespace Assets.Code.UI.Extensions
                 this.UltimateI.Texture = livingEntity.Ultimate.Icon;
                 this.Ultimate.title = "Ultimate: " + livingEntity.Ultimate.name;
                 this.Ultimate.text = livingEntity.Ultimate.Description;
+                this.Ultimate.icon = livingEntity.Ultimate.Icon;
             }
             else
             {
@@ -421,7 +424,7 @@ namespace Assets.Code.UI.Extensions
             if (livingEntity is Fish)
             {
                 go.GetComponent<Animation>().Play("Swim");
-                go.GetComponent<Animation>()["Swim"].speed = 1f / Time.timeScale;
+                go.GetComponent<Animation>()["Swim"].speed = Time.timeScale > 0 ? 1f / Time.timeScale : 1f;
             }
 
             foreach (Transform t in go.GetComponentsInChildren<Transform>(true))

@@ -100,6 +100,7 @@ namespace Assets.Code.GameLogic.UI.Extensions
                 gameObject.SetActive(false);
                 return;
             }
+            gameObject.SetActive(true);
             _nameLabel.text = _entity.name;
             _speed.text     = _entity.MovemSpeed + "m/s";
             // Rows show MinSize and MinSize plus 0.3, 0.6 and 1.35 m; e.g. a MinSize of 1.0 gives

@@ -33,6 +33,9 @@ namespace Assets.Code.GameLogic.UI.Dialogues.Chat
         private void Awake()
         {
             Instance = this;
+            // Captured before OnEnable and any scrolling so OnEnable can reset the list to this rest
+            // position.
+            _defaultContainerLocalPos = container.localPosition;
         }
 
         private void Start()
@@ -41,8 +44,6 @@ namespace Assets.Code.GameLogic.UI.Dialogues.Chat
             // still reachable.
             gameObject.SetActive(false);
             Example.gameObject.SetActive(false);
-            // Captured before any scrolling so OnEnable can reset the list to this rest position.
-            _defaultContainerLocalPos = container.localPosition;
         }
 
         private void OnEnable()
