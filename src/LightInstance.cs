@@ -6,15 +6,15 @@ public class LightInstance : MonoBehaviour {
 
         // Lights stay on for quality above 0, at start and on later changes.
         gameObject.SetActive( Graphics.Quality > 0 );
-        Graphics.OnQualityChange += QualityCHange;
+        Graphics.OnQualityChange += QualityChange;
     }
 
-    private void QualityCHange( int obj ) {
-        gameObject.SetActive( obj>0 );
+    private void QualityChange( int quality ) {
+        gameObject.SetActive( quality>0 );
     }
 
     void OnDestroy() {
         // Unsubscribes so the static event does not call into a destroyed object.
-        Graphics.OnQualityChange -= QualityCHange;
+        Graphics.OnQualityChange -= QualityChange;
     }
 }

@@ -19,16 +19,16 @@ namespace Assets.Code.GameLogic.Maps
         {
             OnEnable();
             gameObject.SetActive(UI.Settings.Graphics.Quality >= 3);
-            UI.Settings.Graphics.OnQualityChange += QualityCHange;
+            UI.Settings.Graphics.OnQualityChange += QualityChange;
         }
         void OnDestroy()
         {
-            UI.Settings.Graphics.OnQualityChange -= QualityCHange;
+            UI.Settings.Graphics.OnQualityChange -= QualityChange;
         }
 
-        void QualityCHange(int obj)
+        void QualityChange(int quality)
         {
-            gameObject.SetActive(obj >= 3);
+            gameObject.SetActive(quality >= 3);
         }
 
         void OnEnable()
