@@ -26,8 +26,8 @@ namespace Assets.Code.GameLogic
             gameObject.SetActive(Enabled);
             
             RefreshSettings();
-            foreach (var i in GetComponentsInChildren<ParticleSystem>())
-                i.Play();
+            foreach (var particles in GetComponentsInChildren<ParticleSystem>())
+                particles.Play();
         }
 
         void Update()
@@ -81,7 +81,7 @@ namespace Assets.Code.GameLogic
         /// <summary>
         /// Matches the OnChange event signature; any change refreshes every effect.
         /// </summary>
-        void RefreshSettings(Settings.Graphics.Setting setting ,float f)
+        void RefreshSettings(Settings.Graphics.Setting setting ,float value)
         {
 
             RefreshSettings();

@@ -27,9 +27,9 @@ namespace Assets.Code.GameLogic
             Action action = null;
             // Any argument beginning with -server loads the map chosen in server settings instead
             // of the menu.
-            foreach (var i in Environment.GetCommandLineArgs())
+            foreach (var arg in Environment.GetCommandLineArgs())
             {
-                if (i.StartsWith("-server"))
+                if (arg.StartsWith("-server"))
                 {
                     map = ServerSettings.Instance[ServerSettings.S.Map];
                     // Runs after the map loads: removes the UI camera's listener, adds a Server to

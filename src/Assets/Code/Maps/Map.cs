@@ -248,18 +248,18 @@ namespace Assets.Code.Maps
                 {
                     // Resources.Load takes a path without the extension. If it finds nothing,
                     // Instantiate throws the ArgumentException caught below.
-                    ActiveThing iobj = ((GameObject)Instantiate(Resources.Load(reference.Replace(".prefab", string.Empty)), pos, Quaternion.Euler(rot))).GetComponent<ActiveThing>();
-                    iobj.Interpolator = iobj.gameObject.AddComponent<NetworkInterpolator>();
-                    iobj.ID = id;
-                    if (iobj is LivingEntity)
+                    ActiveThing thing = ((GameObject)Instantiate(Resources.Load(reference.Replace(".prefab", string.Empty)), pos, Quaternion.Euler(rot))).GetComponent<ActiveThing>();
+                    thing.Interpolator = thing.gameObject.AddComponent<NetworkInterpolator>();
+                    thing.ID = id;
+                    if (thing is LivingEntity)
                     {
-                        LivingEntity al = iobj as LivingEntity;
-                        al.IsContolledExternaly = true;
+                        LivingEntity entity = thing as LivingEntity;
+                        entity.IsContolledExternaly = true;
                     }
 
-                    this._things[id] = iobj;
-                    this.ActiveThings.Add(iobj);
-                    return iobj;
+                    this._things[id] = thing;
+                    this.ActiveThings.Add(thing);
+                    return thing;
                 }
             }
             catch (ArgumentException ex)

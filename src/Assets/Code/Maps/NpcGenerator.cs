@@ -25,9 +25,9 @@ namespace Assets.Code.Maps
         {
             JsonMonoSingleton<Gameplay, Gameplay.B, Gameplay.S, Gameplay.I, Gameplay.F>.Create();
             JsonMonoSingleton<ServerSettings, ServerSettings.B, ServerSettings.S, ServerSettings.I, ServerSettings.F>.Create();
-            var tg = GetComponent<FoodGenerator>();
-            StartVector = tg.StartVector;
-            EndVector = tg.EndVector;
+            var food = GetComponent<FoodGenerator>();
+            StartVector = food.StartVector;
+            EndVector = food.EndVector;
 
             if (Monosingleton<GameLogic.Net.Player>.Exists)
             {
@@ -114,9 +114,9 @@ namespace Assets.Code.Maps
         {
             if (!Application.isPlaying)
             {
-                var tg = GetComponent<FoodGenerator>();
-                StartVector = tg.StartVector;
-                EndVector = tg.EndVector;
+                var food = GetComponent<FoodGenerator>();
+                StartVector = food.StartVector;
+                EndVector = food.EndVector;
             }
             RaycastHit hit;
             Physics.Raycast(new Vector3(UnityEngine.Random.Range(StartVector.x, EndVector.x), 10, UnityEngine.Random.Range(StartVector.z, EndVector.z)), Vector3.down, out hit, 500, 1 << 8);
@@ -129,25 +129,25 @@ namespace Assets.Code.Maps
 
         public static LivingEntity Spawn(LivingEntity fish, Vector3 pos, bool withEgg = false)
         {
-            var ge = (GameObject.Instantiate(fish.gameObject, pos, Quaternion.Euler(new Vector3(UnityEngine.Random.Range(-1f, 1f), 0, UnityEngine.Random.Range(-1f, 1f)))) as GameObject).GetComponent<LivingEntity>();
+            var entity = (GameObject.Instantiate(fish.gameObject, pos, Quaternion.Euler(new Vector3(UnityEngine.Random.Range(-1f, 1f), 0, UnityEngine.Random.Range(-1f, 1f)))) as GameObject).GetComponent<LivingEntity>();
             if (JsonMonoSingleton<Gameplay, Gameplay.B, Gameplay.S, Gameplay.I, Gameplay.F>.Instance[Gameplay.B.StartFromTiny])
             {
-                ge.Scale = JsonMonoSingleton<Gameplay, Gameplay.B, Gameplay.S, Gameplay.I, Gameplay.F>.Instance[Gameplay.F.StartScale];
-                ge.Level = 1;
+                entity.Scale = JsonMonoSingleton<Gameplay, Gameplay.B, Gameplay.S, Gameplay.I, Gameplay.F>.Instance[Gameplay.F.StartScale];
+                entity.Level = 1;
             }
             else
             {
-                ge.Scale = ge.MinSize;
-                ge.Level = 1;
+                entity.Scale = entity.MinSize;
+                entity.Level = 1;
             }
 
             if (withEgg)
             {
-                var eggpref = (GameObject.Instantiate(Egg.gameObject, pos, Quaternion.identity) as GameObject).GetComponent<EggSphere>();
-                eggpref.Entity = ge;
+                var egg = (GameObject.Instantiate(Egg.gameObject, pos, Quaternion.identity) as GameObject).GetComponent<EggSphere>();
+                egg.Entity = entity;
             }
-            ge.Home = pos;
-            return ge;
+            entity.Home = pos;
+            return entity;
         }
     }
 }

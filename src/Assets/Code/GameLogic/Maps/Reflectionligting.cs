@@ -33,9 +33,9 @@ namespace Assets.Code.GameLogic.Maps
 
         void OnEnable()
         {
-            foreach (var i in Probes)
+            foreach (var probe in Probes)
             {
-                Destroy(i.gameObject);
+                Destroy(probe.gameObject);
             }
             Probes.Clear();
             for (int i = 0; i < map.Root._size.y / Step; ++i)
@@ -58,12 +58,12 @@ namespace Assets.Code.GameLogic.Maps
                 }
             StartCoroutine(RenderProbes(5));
         }
-        IEnumerator RenderProbes(float f)
+        IEnumerator RenderProbes(float delay)
         {
-            yield return new WaitForSeconds(f);
-            foreach (var i in Probes)
+            yield return new WaitForSeconds(delay);
+            foreach (var probe in Probes)
             {
-                i.RenderProbe();
+                probe.RenderProbe();
             }
         }
 
