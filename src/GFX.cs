@@ -15,11 +15,10 @@ public class GFX : Monosingleton<GFX>
 
         _resources = new Dictionary<string, GameObject>();
         
-        var go = Resources.LoadAll<GameObject>("Effects");
-        foreach (var i in go)
+        foreach (var effect in Resources.LoadAll<GameObject>("Effects"))
         {
             // Duplicate prefab names throw here.
-            _resources.Add(i.name, i);
+            _resources.Add(effect.name, effect);
         }
     }
 

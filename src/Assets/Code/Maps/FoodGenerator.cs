@@ -80,11 +80,9 @@ namespace Assets.Code.Maps
                     Physics.Raycast(new Vector3(Random.Range(StartVector.x, EndVector.x), 0f, Random.Range(StartVector.z, EndVector.z)), Vector3.down, out hit, 500f, 256);
                     if (hit.collider != null)
                     {
-                        var t = BumphList[Random.Range(0, BumphList.Count)];
                         // Placed just off the surface and turned to face along its normal.
-                        var f = (Instantiate(t.gameObject, hit.point + hit.normal / 7f, Quaternion.LookRotation(hit.normal)) as GameObject).GetComponent<Food>();
-                        var size = Random.Range(f.MinSize, f.MaxSize);
-                        f.Scale = size;
+                        var f = (Instantiate(BumphList[Random.Range(0, BumphList.Count)].gameObject, hit.point + hit.normal / 7f, Quaternion.LookRotation(hit.normal)) as GameObject).GetComponent<Food>();
+                        f.Scale = Random.Range(f.MinSize, f.MaxSize);
 
                     }
                 }

@@ -71,7 +71,7 @@ namespace Assets.Code.Maps
 
                     if (LivingEntity.FishAmountList[fish.name] < (int)fish.GetMaxCount())
                     {
-                        var f = Spawn(fish);
+                        Spawn(fish);
                     }
                 }
             }
