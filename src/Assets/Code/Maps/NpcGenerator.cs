@@ -25,9 +25,9 @@ namespace Assets.Code.Maps
         {
             JsonMonoSingleton<Gameplay, Gameplay.B, Gameplay.S, Gameplay.I, Gameplay.F>.Create();
             JsonMonoSingleton<ServerSettings, ServerSettings.B, ServerSettings.S, ServerSettings.I, ServerSettings.F>.Create();
-            var food = GetComponent<FoodGenerator>();
-            StartVector = food.StartVector;
-            EndVector = food.EndVector;
+            var foodGenerator = GetComponent<FoodGenerator>();
+            StartVector = foodGenerator.StartVector;
+            EndVector = foodGenerator.EndVector;
 
             if (Monosingleton<GameLogic.Net.Player>.Exists)
             {
@@ -114,9 +114,9 @@ namespace Assets.Code.Maps
         {
             if (!Application.isPlaying)
             {
-                var food = GetComponent<FoodGenerator>();
-                StartVector = food.StartVector;
-                EndVector = food.EndVector;
+                var foodGenerator = GetComponent<FoodGenerator>();
+                StartVector = foodGenerator.StartVector;
+                EndVector = foodGenerator.EndVector;
             }
             RaycastHit hit;
             Physics.Raycast(new Vector3(UnityEngine.Random.Range(StartVector.x, EndVector.x), 10, UnityEngine.Random.Range(StartVector.z, EndVector.z)), Vector3.down, out hit, 500, 1 << 8);
