@@ -19,7 +19,7 @@ public class Dialogue : MonoBehaviour
         return dialogue;
     }
 
-    public static void ShowFatal(string s)
+    public static void ShowFatal(string text)
     {
         
         // Time scale is reset first so the fade of the loading screen and the dialog's ease run
@@ -30,7 +30,7 @@ public class Dialogue : MonoBehaviour
         // screen.
         Assets.Code.UI.LoadingScreen.Load("Empty", () => {
             var dialogue = ((GameObject)Object.Instantiate(Resources.Load("UI/Dialogues/FatalDialogue"))).GetComponent<Dialogue>();
-            dialogue.label.text = s;
+            dialogue.label.text = text;
         });
     }
 

@@ -21,9 +21,9 @@ public class SpectateController : MonoBehaviour
     {
         targetRotation = transform.rotation;
         targetPosiion = transform.position;
-        var dep = GetComponent<DepthOfField>();
+        var depthOfField = GetComponent<DepthOfField>();
         // Depth of field loses its focus object while spectating.
-        dep.focalTransform = null;
+        depthOfField.focalTransform = null;
         FOV = 60;
     }
 

@@ -159,27 +159,27 @@ public class SteamStatsAndAchievements : MonoBehaviour
     /// <summary>
     /// Returns the text "null" for an id not in the table, not a null reference.
     /// </summary>
-    public static string GetName(Achievement mEAchievementId)
+    public static string GetName(Achievement achievementID)
     {
-        Achievement_t achievement = Array.Find(Instance.m_Achievements, t => t.m_eAchievementID == mEAchievementId);
+        Achievement_t achievement = Array.Find(Instance.m_Achievements, t => t.m_eAchievementID == achievementID);
         if (achievement == null)
             return "null";
 
         return achievement.m_strName;
     }
 
-    public static string GetDescription(Achievement mEAchievementId)
+    public static string GetDescription(Achievement achievementID)
     {
-        Achievement_t achievement = Array.Find(Instance.m_Achievements, t => t.m_eAchievementID == mEAchievementId);
+        Achievement_t achievement = Array.Find(Instance.m_Achievements, t => t.m_eAchievementID == achievementID);
         if (achievement == null)
             return "null";
 
         return achievement.m_strDescription;
     }
 
-    public static string GetIcon(Achievement mEAchievementId)
+    public static string GetIcon(Achievement achievementID)
     {
-        Achievement_t achievement = Array.Find(Instance.m_Achievements, t => t.m_eAchievementID == mEAchievementId);
+        Achievement_t achievement = Array.Find(Instance.m_Achievements, t => t.m_eAchievementID == achievementID);
         if (achievement == null)
             return "null";
 
@@ -190,9 +190,9 @@ public class SteamStatsAndAchievements : MonoBehaviour
     /// Unlike the getters, this has no missing-entry check, so an id absent from m_Achievements
     /// throws.
     /// </summary>
-    public static bool IsAchieved(Achievement mEAchievementId)
+    public static bool IsAchieved(Achievement achievementID)
     {
-        Achievement_t achievement = Array.Find(Instance.m_Achievements, t => t.m_eAchievementID == mEAchievementId);
+        Achievement_t achievement = Array.Find(Instance.m_Achievements, t => t.m_eAchievementID == achievementID);
         
         return achievement.m_bAchieved;
     }
@@ -300,9 +300,9 @@ public class SteamStatsAndAchievements : MonoBehaviour
     /// <summary>
     /// Public entry for awards granted elsewhere; an id not in the table is ignored.
     /// </summary>
-    public static void Achieve(Achievement ar)
+    public static void Achieve(Achievement achievementID)
     {
-        Achievement_t achievement = Array.Find(Instance.m_Achievements, t => t.m_eAchievementID == ar);
+        Achievement_t achievement = Array.Find(Instance.m_Achievements, t => t.m_eAchievementID == achievementID);
 
         if (achievement == null)
             return;

@@ -32,8 +32,8 @@ namespace Assets.Code.GameLogic.Audio
 
             // Clip names are the lookup keys; two clips with the same name under Audio make Add
             // throw here.
-            foreach (var i in Resources.LoadAll<AudioClip>("Audio"))
-                _clips.Add(i.name, i);
+            foreach (var clip in Resources.LoadAll<AudioClip>("Audio"))
+                _clips.Add(clip.name, clip);
 
         }
 
@@ -50,21 +50,21 @@ namespace Assets.Code.GameLogic.Audio
         /// </summary>
         public void PlaySoundEffect(string name, Vector3 pos,float volume = 1f)
         {
-            AudioSoundEffect g;
+            AudioSoundEffect effect;
             if (Pool.Count > 0)
             {
-                g = Pool.First.Value;
+                effect = Pool.First.Value;
                 Pool.RemoveFirst();
             }
             else
-                g = new GameObject("sound") { transform = { parent = transform } }.AddComponent<AudioSoundEffect>();
+                effect = new GameObject("sound") { transform = { parent = transform } }.AddComponent<AudioSoundEffect>();
 
-            g.transform.position = pos;
+            effect.transform.position = pos;
 
             // An unknown name is logged, and the object still plays whatever clip it held before.
             try
             {
-                g.clip = _clips[name];
+                effect.clip = _clips[name];
             }
             catch (System.Collections.Generic.KeyNotFoundException e)
             {
@@ -72,13 +72,13 @@ namespace Assets.Code.GameLogic.Audio
                 Debug.LogException(e);
             }
 
-            g.spatialBlend = 1f;
-            g.rolloffMode = AudioRolloffMode.Logarithmic;
-            g.maxDistance = 7;
+            effect.spatialBlend = 1f;
+            effect.rolloffMode = AudioRolloffMode.Logarithmic;
+            effect.maxDistance = 7;
             // Final volume is the caller's factor times the global sound volume, e.g. 0.8 * 0.5 =
             // 0.4.
-            g.volume = volume * SoundVolume;
-            g.Play();
+            effect.volume = volume * SoundVolume;
+            effect.Play();
 
    
 

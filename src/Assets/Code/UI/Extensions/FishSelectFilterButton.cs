@@ -97,7 +97,7 @@ namespace Assets.Code.UI.Extensions
             // The template must be active while it is cloned so the clones start active; it is
             // hidden again once the list is built.
             this.exampleButton.gameObject.SetActive(true);
-            Vector3 vector3 = Vector3.zero;
+            Vector3 offset = Vector3.zero;
             var livingEntities = new List<LivingEntity>();
             livingEntities.AddRange(Resources.LoadAll<LivingEntity>("NPCS"));
             // Ordered by starting size, so index 0 is the smallest creature and Selected indexes
@@ -118,12 +118,12 @@ namespace Assets.Code.UI.Extensions
                             FishSelectButton fishSelectButton = Instantiate(this.exampleButton.gameObject).GetComponent<FishSelectButton>();
 
                             fishSelectButton.transform.parent = this.exampleButton.transform.parent;
-                            fishSelectButton.transform.localPosition = this.exampleButton.transform.localPosition + vector3;
+                            fishSelectButton.transform.localPosition = this.exampleButton.transform.localPosition + offset;
                             fishSelectButton.transform.localScale = Vector3.one;
                             fishSelectButton.Filter = this;
                             // Each button sits one STEP further right; for example, the third
                             // button starts 10 units from the template.
-                            vector3 += STEP;
+                            offset += STEP;
                             fishSelectButton.ThisLivingEntity = spawn;
                             var requiresAchievement = spawn.GetComponent<RequiresAchievement>();
                             var achievementIsOk = true;
@@ -189,13 +189,13 @@ namespace Assets.Code.UI.Extensions
                             // Each LOD group is flattened: its first level is kept and moved up a
                             // level, and the group object is destroyed, so the preview always
                             // shows one fixed model.
-                            foreach (LODGroup collider in go.GetComponentsInChildren<LODGroup>(true))
+                            foreach (LODGroup lodGroup in go.GetComponentsInChildren<LODGroup>(true))
                             {
-                                Transform child = collider.transform.GetChild(0);
-                                child.parent = collider.transform.parent;
+                                Transform child = lodGroup.transform.GetChild(0);
+                                child.parent = lodGroup.transform.parent;
                                 child.transform.localPosition = Vector3.zero;
                                 child.transform.localScale = Vector3.one;
-                                Destroy(collider.gameObject);
+                                Destroy(lodGroup.gameObject);
                             }
 
                             // Locked creatures keep their silhouette but are drawn with the shared
@@ -347,8 +347,8 @@ namespace Assets.Code.UI.Extensions
             this.WEIGHT.text = (livingEntity.MinSize * livingEntity.MinSize * livingEntity.MinSize * 5f).ToString("0.0") + "KG";
 
             // Damage and HP are multiplied by 100 so they show as whole numbers.
-            float damagea = LivingEntity.CalculateDamage(livingEntity.MinSize) * 100 * livingEntity.DamageStat;
-            this.DMG.text = damagea.ToString("0") + string.Empty;
+            float damage = LivingEntity.CalculateDamage(livingEntity.MinSize) * 100 * livingEntity.DamageStat;
+            this.DMG.text = damage.ToString("0") + string.Empty;
 
             float hp = (ActiveThing.CalculateMaxHP(livingEntity.MinSize, livingEntity.HealthStat) * 100);
             this.HP.text = hp.ToString("0") + string.Empty;
@@ -432,13 +432,13 @@ namespace Assets.Code.UI.Extensions
                 t.gameObject.layer = this.exampleButton.gameObject.layer;
             }
 
-            foreach (LODGroup collider in go.GetComponentsInChildren<LODGroup>(true))
+            foreach (LODGroup lodGroup in go.GetComponentsInChildren<LODGroup>(true))
             {
-                Transform child = collider.transform.GetChild(0);
-                child.parent = collider.transform.parent;
+                Transform child = lodGroup.transform.GetChild(0);
+                child.parent = lodGroup.transform.parent;
                 child.transform.localPosition = Vector3.zero;
                 child.transform.localScale = Vector3.one;
-                Destroy(collider.gameObject);
+                Destroy(lodGroup.gameObject);
             }
 
             if (!achievementIsOk)

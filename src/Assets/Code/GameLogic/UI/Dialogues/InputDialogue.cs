@@ -31,10 +31,10 @@ namespace Assets.Code.GameLogic.UI.Dialogues
             }
         }
 
-        public static InputDialogue Popup(string label ,Action<string> onfinish)
+        public static InputDialogue Popup(string label ,Action<string> onFinish)
         {
             var dialogue = ((GameObject)Object.Instantiate(Resources.Load("UI/Dialogues/InputDialogue"))).GetComponent<InputDialogue>();
-            dialogue.OnFinish = onfinish;
+            dialogue.OnFinish = onFinish;
             dialogue.label.text = label;
             // Focus is taken at once so the player can type without clicking the field.
             dialogue.input.SetFocus();

@@ -45,31 +45,31 @@ namespace Assets.Code.GameLogic.UI.Dialogues
                     Destroy(child);
                 }
             }
-            float c = 0;
+            float offset = 0;
             if (Packet != null)
             {
-                foreach (var p in Packet.States)
+                foreach (var state in Packet.States)
                 {
                     var     element = Instantiate(Example.gameObject).GetComponent<MultiplayerTableUnit>();
-                    element.Name.text = p.name;
-                    element.Fish.text = p.fish;
-                    element.KDA.text = p.kd;
-                    element.Coins.text = "" + p.coins;
+                    element.Name.text = state.name;
+                    element.Fish.text = state.fish;
+                    element.KDA.text = state.kd;
+                    element.Coins.text = "" + state.coins;
                     // A level of zero or below is shown as "-".
-                    element.Level.text = p.level <= 0 ? "-" : "" + p.level;
-                    element.Ping.text = "" + p.ping;
+                    element.Level.text = state.level <= 0 ? "-" : "" + state.level;
+                    element.Ping.text = "" + state.ping;
                     element.gameObject.SetActive(true);
                     element.transform.parent        = Example.transform.parent;
-                    element.transform.localPosition = Example.transform.localPosition + Vector3.down * c;
+                    element.transform.localPosition = Example.transform.localPosition + Vector3.down * offset;
 
                     // The local player's row is highlighted by matching the Steam persona name, so
                     // players sharing that name are all highlighted.
-                    if (p.name.Equals(SteamFriends.GetPersonaName()))
+                    if (state.name.Equals(SteamFriends.GetPersonaName()))
                     {
                         element.sprite.gameObject.SetActive(true);
                     }
                     
-                    c += 1.1f;
+                    offset += 1.1f;
                 }
             }
         }

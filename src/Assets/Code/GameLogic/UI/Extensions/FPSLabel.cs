@@ -33,11 +33,11 @@ namespace Assets.Code.GameLogic.UI.Extensions
             Graphics.OnChange += OnChange;
 
         }
-        void OnChange(Graphics.Setting setting, float f)
+        void OnChange(Graphics.Setting setting, float value)
         {
             if (setting == Graphics.Setting.DISPLAY_FPS)
             {
-                gameObject.SetActive(f > 0.5f);
+                gameObject.SetActive(value > 0.5f);
             }
         }
         void OnDestroy()

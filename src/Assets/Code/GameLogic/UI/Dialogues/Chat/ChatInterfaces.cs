@@ -126,13 +126,13 @@ namespace Assets.Code.GameLogic.UI.Dialogues.Chat
         /// Newest message goes at sibling index 0 at the bottom line; every older message is pushed
         /// up by the new one's height.
         /// </summary>
-        public void AddMessage(string s)
+        public void AddMessage(string message)
         {
             var text = Object.Instantiate(Example.gameObject).GetComponent<tk2dTextMesh>();
             text.transform.parent = container;
             text.transform.SetSiblingIndex(0);
             text.transform.localPosition = new Vector3(-9, 2.3656f, 0);
-            text.text                    = s;
+            text.text                    = message;
             text.gameObject.SetActive(true);
             text.ForceBuild();
             // Bounds are read after ForceBuild so the height reflects the new text, not an empty
