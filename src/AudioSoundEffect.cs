@@ -9,22 +9,22 @@ using Assets.Code.Generic;
 /// </summary>
 public class AudioSoundEffect : MonoBehaviour {
 
-    AudioSource s;
+    AudioSource _source;
 
 	// Use this for initialization
 	void Awake () {
 	
-        s = gameObject.AddComponent<AudioSource>();
+        _source = gameObject.AddComponent<AudioSource>();
 
 	}
 
     public AudioClip clip {
         get {
-            return s.clip;
+            return _source.clip;
         }
         set
         {
-            s.clip = value;
+            _source.clip = value;
         }
     }
 
@@ -32,11 +32,11 @@ public class AudioSoundEffect : MonoBehaviour {
     {
         get
         {
-            return s.spatialBlend;
+            return _source.spatialBlend;
         }
         set
         {
-            s.spatialBlend = value;
+            _source.spatialBlend = value;
         }
     }
 
@@ -44,11 +44,11 @@ public class AudioSoundEffect : MonoBehaviour {
     {
         get
         {
-            return s.rolloffMode;
+            return _source.rolloffMode;
         }
         set
         {
-            s.rolloffMode = value;
+            _source.rolloffMode = value;
         }
     }
 
@@ -56,11 +56,11 @@ public class AudioSoundEffect : MonoBehaviour {
     {
         get
         {
-            return s.maxDistance;
+            return _source.maxDistance;
         }
         set
         {
-            s.maxDistance = value;
+            _source.maxDistance = value;
         }
     }
 
@@ -68,11 +68,11 @@ public class AudioSoundEffect : MonoBehaviour {
     {
         get
         {
-            return s.volume;
+            return _source.volume;
         }
         set
         {
-            s.volume = value;
+            _source.volume = value;
         }
     }
 	
@@ -82,10 +82,10 @@ public class AudioSoundEffect : MonoBehaviour {
     /// seconds.
     /// </summary>
     public void Play() {
-        s.Play();
+        _source.Play();
 
-        if (!s.loop)
-            StartCoroutine(AddToPool(s.clip != null ? s.clip.length : 0f));
+        if (!_source.loop)
+            StartCoroutine(AddToPool(_source.clip != null ? _source.clip.length : 0f));
     }
 
     IEnumerator AddToPool(float time)

@@ -14,13 +14,13 @@ public class SpectateController : MonoBehaviour
     private Quaternion targetRotation = Quaternion.identity;
     private float speed = 5f;
     public bool SmoothPosition = true;
-    private Vector3 targetPosiion;
+    private Vector3 targetPosition;
     private float FOV;
 
     private void Start()
     {
         targetRotation = transform.rotation;
-        targetPosiion = transform.position;
+        targetPosition = transform.position;
         var depthOfField = GetComponent<DepthOfField>();
         // Depth of field loses its focus object while spectating.
         depthOfField.focalTransform = null;
@@ -40,19 +40,19 @@ public class SpectateController : MonoBehaviour
         targetRotation = Quaternion.Lerp(targetRotation, Quaternion.Euler(euler), Time.unscaledDeltaTime);
         transform.rotation = Quaternion.Lerp(old, targetRotation, Time.unscaledDeltaTime * 3f);
         if (Input.GetKey((KeyCode)Monosingleton<Controls>.Instance.Get(Controls.Setting.Forward)))
-            targetPosiion += this.transform.forward * Time.unscaledDeltaTime *
+            targetPosition += this.transform.forward * Time.unscaledDeltaTime *
                              (Input.GetKey((KeyCode)Monosingleton<Controls>.Instance.Get(Controls.Setting.Sprint)) ? 3 : 1) * speed;
         // Strafing uses the fixed A and D keys rather than the Controls bindings.
         if (Input.GetKey(KeyCode.A))
-            targetPosiion += this.transform.right * Time.unscaledDeltaTime *
+            targetPosition += this.transform.right * Time.unscaledDeltaTime *
                              (Input.GetKey((KeyCode)Monosingleton<Controls>.Instance.Get(Controls.Setting.Sprint)) ? 3 : 1) * -speed;
         if (Input.GetKey(KeyCode.D))
-            targetPosiion += this.transform.right * Time.unscaledDeltaTime *
+            targetPosition += this.transform.right * Time.unscaledDeltaTime *
                              (Input.GetKey((KeyCode)Monosingleton<Controls>.Instance.Get(Controls.Setting.Sprint)) ? 3 : 1) * speed;
         // Backward works only when no Player exists, and it ignores sprint.
         if (Input.GetKey((KeyCode)Monosingleton<Controls>.Instance.Get(Controls.Setting.Backward)) &&
             !Monosingleton<Player>.Exists)
-            targetPosiion += this.transform.forward * -1 * Time.unscaledDeltaTime * speed;
+            targetPosition += this.transform.forward * -1 * Time.unscaledDeltaTime * speed;
         if (Input.GetKeyDown(KeyCode.F2))
             SmoothPosition = !SmoothPosition;
         if (!Monosingleton<Player>.Exists)
@@ -70,7 +70,7 @@ public class SpectateController : MonoBehaviour
             cam.fieldOfView = Mathf.Lerp(cam.fieldOfView, FOV, Time.unscaledDeltaTime * 3f);
         }
         // When smoothing is off the lerp factor is 1, so the camera snaps to the target position.
-        transform.position = Vector3.Lerp(transform.position, targetPosiion, SmoothPosition ? Time.unscaledDeltaTime : 1f);
+        transform.position = Vector3.Lerp(transform.position, targetPosition, SmoothPosition ? Time.unscaledDeltaTime : 1f);
         // The component removes itself once spectating ends.
         if (!SpectateButton.IsSpectating)
             Destroy(this);

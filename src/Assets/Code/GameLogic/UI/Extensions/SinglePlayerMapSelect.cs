@@ -19,7 +19,7 @@ namespace Assets.Code.GameLogic.UI.Extensions
         public GameObject Lock;
 
         public bool IsDefault = false;
-        tk2dUIItem i;
+        tk2dUIItem _item;
 
         public bool CannotBeStartedWithoutTut;
         void Start()
@@ -30,22 +30,22 @@ namespace Assets.Code.GameLogic.UI.Extensions
             {
                 NewGameClick.SinglePlayerScenename = SceneName;
             }
-            i = GetComponent<tk2dUIItem>();
+            _item = GetComponent<tk2dUIItem>();
             // Maps flagged this way stay unclickable until the tutorial is completed; the check
             // runs once in Start, so finishing the tutorial does not unlock a tile that already
             // exists.
             if (CannotBeStartedWithoutTut)
             {
-                i.enabled = TutorialState.Completed;
+                _item.enabled = TutorialState.Completed;
             }
             if (Lock != null)
             {
                 // The lock icon mirrors the clickable state, so it also shows if the item was
                 // disabled for any other reason.
-                Lock.gameObject.SetActive(!i.enabled);
+                Lock.gameObject.SetActive(!_item.enabled);
             }
 
-            i.OnClick += () =>
+            _item.OnClick += () =>
             {
                 NewGameClick.SinglePlayerScenename = SceneName;
             };
