@@ -129,8 +129,3 @@ public class tk2dUITextInput : MonoBehaviour
         _isFocus = false;
     }
 }
-
-// Only the target of the game's 'tk2dUIScrollableArea' alias.
-public class tk2dUIRuntimeTextAreaClipping : MonoBehaviour
-{
-}

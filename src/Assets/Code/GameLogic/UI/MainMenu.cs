@@ -1,6 +1,5 @@
 using UnityEngine;
 using tk2dSprite = tk2dSlicedSprite;
-using tk2dUIScrollableArea = tk2dUIRuntimeTextAreaClipping;
 using Assets.Code.UI;
 
 namespace Assets.Code.GameLogic.UI

@@ -6,7 +6,6 @@ using Assets.Code.GameLogic.UI;
 using Assets.Code.GameLogic.UI.Settings;
 using UnityEngine;
 using tk2dSprite = tk2dSlicedSprite;
-using tk2dUIScrollableArea = tk2dUIRuntimeTextAreaClipping;
 
 namespace Assets.Code.GameLogic.UI
 {
