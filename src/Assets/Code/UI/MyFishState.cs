@@ -15,13 +15,8 @@ using tk2dSprite = tk2dSlicedSprite;
 using UnityEngine.SceneManagement;
 using Assets.Code.Scenarios.Tutorial;
 using Assets.Code.UI.Extensions;
-using Assets.Code.GameLogic.UI;
 
-using Assets.Code.Libaries.Generic;
 using Assets.Code.GameLogic.UI.Settings;
-using Assets.Code.GameLogic;
-using Assets.Code.GameLogic.UI.Extensions;
-using UnityEngine;
 
 using Gameplay = Assets.Code.Libaries.Generic.JsonMonoSingleton<Assets.Code.GameLogic.UI.Settings.Gameplay, Assets.Code.GameLogic.UI.Settings.Gameplay.B, Assets.Code.GameLogic.UI.Settings.Gameplay.S, Assets.Code.GameLogic.UI.Settings.Gameplay.I, Assets.Code.GameLogic.UI.Settings.Gameplay.F>;
 

@@ -141,7 +141,7 @@ namespace Assets.Code.GameLogic.UI.Dialogues.Chat
             for (int i = 0; i < container.childCount; i++)
             {
                 var t = container.GetChild(i).GetComponent<tk2dTextMesh>();
-                if(t != null && t != Example && t != null && t != text)
+                if(t != null && t != Example && t != text)
                 {
                     // Messages beyond sibling index 20 are destroyed, capping the history at about
                     // twenty lines.
