@@ -6,15 +6,15 @@ using NORTERIX;
 public class ThingEatPacket : PacketForPlayer
 {
     public int eaterID;
-    public int eatedID;
+    public int eatenID;
     public ThingEatPacket()
     {
 
     }
-    public ThingEatPacket(LivingEntity thing, ActiveThing eated)
+    public ThingEatPacket(LivingEntity thing, ActiveThing eaten)
     {
         this.eaterID = thing.ID;
-        this.eatedID = eated.ID;
+        this.eatenID = eaten.ID;
     }
     protected override int GetOpCode()
     {
@@ -23,12 +23,12 @@ public class ThingEatPacket : PacketForPlayer
     protected override void enSerialize(ByteStream bytestream)
     {
         bytestream.AddShort(this.eaterID);
-        bytestream.AddShort(this.eatedID);
+        bytestream.AddShort(this.eatenID);
     }
     protected override void deSerialize(ByteStream bytestream)
     {
         this.eaterID = bytestream.GetShort();
-        this.eatedID = bytestream.GetShort();
+        this.eatenID = bytestream.GetShort();
     }
     public override void Execute()
     {
@@ -39,7 +39,7 @@ public class ThingEatPacket : PacketForPlayer
                 return;
             }
             LivingEntity livingEntity = Map.Instance.Things[this.eaterID] as LivingEntity;
-            ActiveThing activeThing = Map.Instance.Things[this.eatedID] as ActiveThing;
+            ActiveThing activeThing = Map.Instance.Things[this.eatenID] as ActiveThing;
             if (livingEntity == null || activeThing == null)
             {
                 return;

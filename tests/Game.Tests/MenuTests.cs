@@ -383,7 +383,7 @@ namespace Game.Tests
             var stream = new ByteStream(frame, 4, server.Receive(frame) - 4);
             var packet = Assert.IsType<ClientChatPacket>(PacketManager.PacketForOpcode(stream.GetUnsignedByte()));
             packet.Deserialize(stream);
-            Assert.Equal("Hello server", packet.s);
+            Assert.Equal("Hello server", packet.message);
             Assert.Null(Object.FindObjectOfType<Bubble>());
         }
 

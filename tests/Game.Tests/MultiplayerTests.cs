@@ -226,7 +226,7 @@ namespace Game.Tests
 
             peer.Send(new CastPacket(ThingAction.Type.Bite, true));
             ThingActionPacket action = peer.Await<ThingActionPacket>();
-            Assert.Equal((fish.ID, ThingAction.Type.Bite, true), (action.id, action.a, action.start));
+            Assert.Equal((fish.ID, ThingAction.Type.Bite, true), (action.id, action.type, action.start));
             Assert.NotNull(fish.Action);
 
             LivingEntity prey = Creature("Goldfish", fish.transform.position);
@@ -234,7 +234,7 @@ namespace Game.Tests
             Step();
             peer.Send(new ClientEventPacket(ThingAction.Type.Eat, preyId, new Vector3(0f, 0f, 3f)));
             ThingEatPacket eat = peer.Await<ThingEatPacket>();
-            Assert.Equal((fish.ID, preyId), (eat.eaterID, eat.eatedID));
+            Assert.Equal((fish.ID, preyId), (eat.eaterID, eat.eatenID));
             Assert.Equal(3f, fish.Magnitude, 1);
             peer.Await<ThingDestroyPacket>(p => p.id == preyId);
             Assert.NotSame(prey, Map.Instance.Things[preyId]);
@@ -242,7 +242,7 @@ namespace Game.Tests
             peer.Send(new ThingRequestPacket { ID = fish.ID });
             peer.Await<ThingInitPacket>(p => p.id == fish.ID);
 
-            peer.Send(new ClientChatPacket { s = "hello" });
+            peer.Send(new ClientChatPacket { message = "hello" });
             ServerChatPacket chat = peer.Await<ServerChatPacket>();
             Assert.Equal((fish.ID, "hello"), (chat.id, chat.message));
 
@@ -363,13 +363,13 @@ namespace Game.Tests
             StepUntil(() => deathThread != 0);
             Assert.Equal(Environment.CurrentManagedThreadId, deathThread);
 
-            server.Send(new ThingActionPacket { id = 7, a = ThingAction.Type.Bite, start = true });
+            server.Send(new ThingActionPacket { id = 7, type = ThingAction.Type.Bite, start = true });
             StepUntil(() => fish.Action != null);
 
             server.Send(new ServerChatPacket { id = 7, name = "Bob", message = "hi" });
             StepUntil(() => fish.name == "Bob");
 
-            server.Send(new ThingEatPacket { eaterID = 7, eatedID = 8 });
+            server.Send(new ThingEatPacket { eaterID = 7, eatenID = 8 });
             StepUntil(() => prey.transform.localScale.x < 0.1f);
             server.Send(new ThingDestroyPacket { id = 8 });
             StepUntil(() => Map.Instance.Things[8] == null && prey == null);
@@ -377,7 +377,7 @@ namespace Game.Tests
             server.Send(new SpawnResultPacket { id = 7 });
             StepUntil(() => PlayerController.Instance != null && PlayerController.Instance.CurrentLivingEntity == fish);
 
-            server.Send(new MyStatePacket { entitiyId = 7, RigidControll = true, Velocity = new Vector3(1f, 2f, 3f) });
+            server.Send(new MyStatePacket { entityId = 7, RigidControll = true, Velocity = new Vector3(1f, 2f, 3f) });
             StepUntil(() => fish.RigidControll && Vector3.Distance(fish.rigidbody.velocity, new Vector3(1f, 2f, 3f)) < 0.01f);
 
             float experience = fish.Experience;

@@ -9,12 +9,12 @@ namespace Assets.Code.GameLogic.Net.Packets
 {
     public class CastPacket:PacketForServer
     {
-        public ThingAction.Type a;
+        public ThingAction.Type type;
         public bool start;
         public CastPacket(){}
-        public CastPacket(ThingAction.Type a, bool start)
+        public CastPacket(ThingAction.Type type, bool start)
         {
-            this.a = a;
+            this.type = type;
             this.start = start;
         }
         protected override int GetOpCode()
@@ -23,13 +23,13 @@ namespace Assets.Code.GameLogic.Net.Packets
         }
         protected override void enSerialize(ByteStream bytestream)
         {
-            bytestream.AddByte((int)a);
+            bytestream.AddByte((int)type);
             bytestream.AddByte(start ? 1 : 0);
         }
 
         protected override void deSerialize(ByteStream bytestream)
         {
-            a = (ThingAction.Type)bytestream.GetByte();
+            type = (ThingAction.Type)bytestream.GetByte();
             start = bytestream.GetByte() == 1;
         }
 
@@ -38,7 +38,7 @@ namespace Assets.Code.GameLogic.Net.Packets
             RunOnUnity.RunFrame(() =>
             {
                 if (c.Fish != null)
-                    c.Fish.Cast(a, start);
+                    c.Fish.Cast(type, start);
             });
         }
     }

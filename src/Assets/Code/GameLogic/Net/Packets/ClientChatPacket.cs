@@ -8,7 +8,7 @@ namespace Assets.Code.GameLogic.Net.Packets
 {
     public class ClientChatPacket : PacketForServer
     {
-        public string s;
+        public string message;
 
         public ClientChatPacket() { }
         protected override int GetOpCode()
@@ -18,12 +18,12 @@ namespace Assets.Code.GameLogic.Net.Packets
 
         protected override void enSerialize(ByteStream bytestream)
         {
-            bytestream.AddString(s);
+            bytestream.AddString(message);
         }
 
         protected override void deSerialize(ByteStream bytestream)
         {
-            s = bytestream.GetString();
+            message = bytestream.GetString();
         }
 
         public override void Execute(Client client)
@@ -33,7 +33,7 @@ namespace Assets.Code.GameLogic.Net.Packets
                 RunOnUnity.RunFrame(() =>
                 {
                     if (client.Fish != null)
-                        client.Fish.SayMessage(s);
+                        client.Fish.SayMessage(message);
                 });
             }
         }

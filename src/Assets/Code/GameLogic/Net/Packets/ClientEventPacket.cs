@@ -9,13 +9,13 @@ namespace Assets.Code.GameLogic.Net.Packets
 {
     public class ClientEventPacket:PacketForServer
     {
-        ThingAction.Type e;
+        ThingAction.Type type;
         public ClientEventPacket(){}
         int ID;
         public Vector3 velocity;
-        public ClientEventPacket(ThingAction.Type e, int otherThingId, Vector3 velocity)
+        public ClientEventPacket(ThingAction.Type type, int otherThingId, Vector3 velocity)
         {
-            this.e = e;
+            this.type = type;
             this.ID = otherThingId;
             this.velocity = velocity;
         }
@@ -25,14 +25,14 @@ namespace Assets.Code.GameLogic.Net.Packets
         }
         protected override void enSerialize(ByteStream bytestream)
         {
-            bytestream.AddByte((int)e);
+            bytestream.AddByte((int)type);
             bytestream.AddPosition6B(velocity, 15);
             bytestream.AddShort(ID);
         }
 
         protected override void deSerialize(ByteStream bytestream)
         {
-            e = (ThingAction.Type)bytestream.GetByte();
+            type = (ThingAction.Type)bytestream.GetByte();
             velocity = bytestream.GetPosition6B(15);
             ID = bytestream.GetShort();
         }
@@ -46,7 +46,7 @@ namespace Assets.Code.GameLogic.Net.Packets
                     var otherThing = Assets.Code.Maps.Map.Instance.Things[ID] as ActiveThing;
                     if (otherThing != null)
                     {
-                        switch (e)
+                        switch (type)
                         {
                             case ThingAction.Type.Bite:
                                 client.Fish.AttemptToBite(otherThing, velocity);
@@ -58,7 +58,7 @@ namespace Assets.Code.GameLogic.Net.Packets
                                 client.Fish.AttepmtToEat(otherThing, velocity);
                                 break;
                             default:
-                                Debug.LogError("Unknown client event packet: " + e);
+                                Debug.LogError("Unknown client event packet: " + type);
                                 break;
                         }
                     }

@@ -6,7 +6,7 @@ namespace Assets.Code.GameLogic.Net.Packets
 
     public class MyStatePacket : PacketForPlayer
     {
-        public int entitiyId;
+        public int entityId;
 
         public bool RigidControll;
         public bool Stunned;
@@ -24,7 +24,7 @@ namespace Assets.Code.GameLogic.Net.Packets
 
         protected override void enSerialize(ByteStream bytestream)
         {
-            bytestream.AddShort(entitiyId);
+            bytestream.AddShort(entityId);
 
             bytestream.AddPosition6B(Velocity, 50);
 
@@ -37,7 +37,7 @@ namespace Assets.Code.GameLogic.Net.Packets
 
         protected override void deSerialize(ByteStream bytestream)
         {
-            entitiyId = bytestream.GetShort();
+            entityId = bytestream.GetShort();
 
             Velocity = bytestream.GetPosition6B(50);
 
@@ -53,7 +53,7 @@ namespace Assets.Code.GameLogic.Net.Packets
                 if (PlayerController.Instance != null)
                 {
                     var entity = PlayerController.Instance.CurrentLivingEntity;
-                    if (entity != null && entity.ID == entitiyId)
+                    if (entity != null && entity.ID == entityId)
                     {
                         entity.RigidControll = RigidControll;
                         if (!entity.Dead)

@@ -121,7 +121,7 @@ namespace Assets.Code.GameLogic.Net.Packets
                     };
                     thing.OnRigidControllChange += (b) =>
                     {
-                        client.AddPacket(new MyStatePacket { entitiyId = thing.ID, Velocity = thing.rigidbody.velocity, RigidControll = b });
+                        client.AddPacket(new MyStatePacket { entityId = thing.ID, Velocity = thing.rigidbody.velocity, RigidControll = b });
                         thing.Interpolator.enabled = !b;
                         client.Send();
                     };

@@ -9,7 +9,7 @@ namespace Assets.Code.GameLogic.Net.Packets
     {
         public int id;
 
-        public ThingAction.Type a;
+        public ThingAction.Type type;
 
         public bool start;
 
@@ -19,11 +19,11 @@ namespace Assets.Code.GameLogic.Net.Packets
         {
         }
 
-        public ThingActionPacket(LivingEntity thing, ThingAction.Type a, bool start)
+        public ThingActionPacket(LivingEntity thing, ThingAction.Type type, bool start)
         {
             t = thing;
             id = thing.ID;
-            this.a = a;
+            this.type = type;
             this.start = start;
         }
 
@@ -35,14 +35,14 @@ namespace Assets.Code.GameLogic.Net.Packets
         protected override void enSerialize(ByteStream bytestream)
         {
             bytestream.AddShort(id);
-            bytestream.AddByte((int)a);
+            bytestream.AddByte((int)type);
             bytestream.AddByte((start ? 1 : 0));
         }
 
         protected override void deSerialize(ByteStream bytestream)
         {
             id = bytestream.GetShort();
-            a = (ThingAction.Type)bytestream.GetByte();
+            type = (ThingAction.Type)bytestream.GetByte();
             start = bytestream.GetByte() == 1;
         }
 
@@ -62,7 +62,7 @@ namespace Assets.Code.GameLogic.Net.Packets
                    return;
                }
 
-               livingEntity.Cast(a, start);
+               livingEntity.Cast(type, start);
            });
         }
     }

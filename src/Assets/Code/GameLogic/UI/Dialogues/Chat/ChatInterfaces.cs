@@ -85,7 +85,7 @@ namespace Assets.Code.GameLogic.UI.Dialogues.Chat
                     {
                         var packet = new ClientChatPacket ( )
                         {
-                            s = TextInput.Text
+                            message = TextInput.Text
                         };
                         Player.Instance.SendToServer(packet);
                     }
