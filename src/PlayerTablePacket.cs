@@ -21,13 +21,13 @@ public class PlayerTablePacket : PacketForPlayer
         b.AddShort(States.Count);
         for (int i = 0; i < States.Count; i++)
         {
-            var d = States[i];
-            b.AddString(d.name);
-            b.AddString(d.fish);
-            b.AddString(d.kd);
-            b.AddInt(d.level);
-            b.AddInt(d.coins);
-            b.AddInt(d.ping);
+            var state = States[i];
+            b.AddString(state.name);
+            b.AddString(state.fish);
+            b.AddString(state.kd);
+            b.AddInt(state.level);
+            b.AddInt(state.coins);
+            b.AddInt(state.ping);
         }
     }
 

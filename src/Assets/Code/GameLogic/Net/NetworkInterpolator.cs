@@ -7,11 +7,11 @@ namespace Assets.Code.GameLogic.Net
     [RequireComponent(typeof(ActiveThing))]
     public class NetworkInterpolator : MonoBehaviour
     {
-        ActiveThing t;
-        LivingEntity lt;
+        ActiveThing _thing;
+        LivingEntity _livingEntity;
         Vector3 _lastPosition;
         Vector3 _lastRotation;
-        Vector3 _positionWhenRecieved;
+        Vector3 _positionWhenReceived;
         Vector3 _nextPosition;
         Vector3 _rotation;
         public float nextDelta = 10;
@@ -21,8 +21,8 @@ namespace Assets.Code.GameLogic.Net
 
         void Start()
         {
-            t = GetComponent<ActiveThing>();
-            lt = t as LivingEntity;
+            _thing = GetComponent<ActiveThing>();
+            _livingEntity = _thing as LivingEntity;
             _rigidbody = GetComponent<Rigidbody>();
             if (_rigidbody != null)
                 _rigidbody.isKinematic = true;

@@ -29,8 +29,8 @@ namespace Assets.Code.GameLogic.Net
         public int ServerInBytes;
 
         public string[] opcodes = new string[256];
-        private string _adress;
-        System.Random r = new System.Random();
+        private string _address;
+        System.Random _random = new System.Random();
         private Dialogue _currentConnectionDialogue;
 
         public Dialogue CurrentConnectionDialogue
@@ -51,14 +51,14 @@ namespace Assets.Code.GameLogic.Net
         public long LOGIN_MS { get; set; }
         public long Ping { get; set; }
 
-        public static void Connect(string address, UInt16 _tcpPort)
+        public static void Connect(string address, UInt16 tcpPort)
         {
             Create();
 
             PacketManager._packetsWereLoaded = false;
             if (Application.isPlaying)
             {
-                _instance._adress = address;
+                _instance._address = address;
             }
             try
             {
@@ -70,7 +70,7 @@ namespace Assets.Code.GameLogic.Net
                         try
                         {
                             _instance.tcpSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
-                            _instance.tcpSocket.Connect(IPAddress.Parse(address), _tcpPort);
+                            _instance.tcpSocket.Connect(IPAddress.Parse(address), tcpPort);
                             _instance.ServerConnection = new ConnectionHandler(_instance.tcpSocket, new PlayerPacketExecutor());
                         }
                         catch (SocketException)
@@ -176,7 +176,7 @@ namespace Assets.Code.GameLogic.Net
                     if (UDPServerConnection != null)
                         UDPServerConnection.ReadAndExecute();
                     // Each connected tick has a 30% chance to send a ping.
-                    if (r.Next(100) < 30)
+                    if (_random.Next(100) < 30)
                         SendToServer(new Packets.PingPacketForServer());
                 }
                 else if (ServerConnection != null)

@@ -218,7 +218,7 @@ namespace Assets.Code.GameLogic.Net
 		/// Removals are queued here and applied in FixedUpdate under the Clients lock, so the IO
 		/// thread never sees Clients change in the middle of a pass.
 		/// </summary>
-		List<Client> ClientsToremove;
+		List<Client> ClientsToRemove;
 
 		/// <summary>
 		/// Starts at 0, so the first FixedUpdate sends a scoreboard right away.
@@ -230,7 +230,7 @@ namespace Assets.Code.GameLogic.Net
 			base.Start();
 
 			Clients = new List<Client>();
-			ClientsToremove = new List<Client>();
+			ClientsToRemove = new List<Client>();
 
 			ioThread = new Thread(IOClients);
 			ioThread.Start();
@@ -246,19 +246,19 @@ namespace Assets.Code.GameLogic.Net
 				if (activeThing != null && !(activeThing is GameLogic.Things.Crabs.KingScepter))
 				{
 					var packet = new Packets.ThingInitPacket(activeThing);
-					foreach(Client i in Clients)
+					foreach(Client client in Clients)
 					{
-						if (i.HasLoadedMap)
-							i.AddPacket(packet);
+						if (client.HasLoadedMap)
+							client.AddPacket(packet);
 					}
 
 					activeThing.OnScale += (f =>
 					{
-						var packet2 = new Packets.ThingScalePacket(activeThing);
-						foreach (Client i in Clients)
+						var scalePacket = new Packets.ThingScalePacket(activeThing);
+						foreach (Client client in Clients)
 						{
-							if (i.HasLoadedMap)
-								i.AddPacket(packet2);
+							if (client.HasLoadedMap)
+								client.AddPacket(scalePacket);
 						}
 					});
 					
@@ -268,20 +268,20 @@ namespace Assets.Code.GameLogic.Net
 						livingEntity.OnCast += ((type, b) =>
 						{
 							Packets.ThingActionPacket pack = new ThingActionPacket(livingEntity, type, b);
-							foreach (Client i in Clients)
+							foreach (Client client in Clients)
 							{
-								if (i.HasLoadedMap)
-									i.AddPacket(pack);
+								if (client.HasLoadedMap)
+									client.AddPacket(pack);
 							}
 						});
 
-						livingEntity.OnEat += (activethin) =>
+						livingEntity.OnEat += (eaten) =>
 						{
-							ThingEatPacket pack = new ThingEatPacket(livingEntity, activethin);
-							foreach (Client i in Clients)
+							ThingEatPacket pack = new ThingEatPacket(livingEntity, eaten);
+							foreach (Client client in Clients)
 							{
-								if (i.HasLoadedMap)
-									i.AddPacket(pack);
+								if (client.HasLoadedMap)
+									client.AddPacket(pack);
 							}
 						};
 					}
@@ -294,10 +294,10 @@ namespace Assets.Code.GameLogic.Net
 				{
 					var packet = new Packets.ThingDestroyPacket(thing as ActiveThing);
 
-					foreach (Client i in Clients)
+					foreach (Client client in Clients)
 					{
-						if(i.HasLoadedMap)
-							i.AddPacket(packet);
+						if(client.HasLoadedMap)
+							client.AddPacket(packet);
 					}
 				}
 			});
@@ -335,9 +335,9 @@ namespace Assets.Code.GameLogic.Net
 			serverPlayer.ping = 1;
 			pack.States.Add(serverPlayer);
 
-			foreach (Client i in Clients)
+			foreach (Client client in Clients)
 			{
-				i.AddPacket(pack);
+				client.AddPacket(pack);
 			}
 			
 			MultiplayerTable.Instance.Packet = pack;
@@ -409,22 +409,22 @@ namespace Assets.Code.GameLogic.Net
 
 			// Remove only queues the client. Taking it out of Clients inside this foreach would
 			// throw.
-			foreach (Client i in Clients)
+			foreach (Client client in Clients)
 			{
-				if (!i.IsConnected)
+				if (!client.IsConnected)
 				{
-					Remove(i);
+					Remove(client);
 				}
 			}
 
 			// The IO thread iterates Clients while holding this lock.
 			lock(Clients)
 			{
-				foreach(Client i in ClientsToremove)
+				foreach(Client client in ClientsToRemove)
 				{
-					Clients.Remove(i);
+					Clients.Remove(client);
 				}
-				ClientsToremove.Clear();
+				ClientsToRemove.Clear();
 			}
 
 			// Flushes once, after every update for this step has been queued.
@@ -445,7 +445,7 @@ namespace Assets.Code.GameLogic.Net
 		/// </summary>
 		public override void Remove(Client client)
 		{
-			ClientsToremove.Add(client);
+			ClientsToRemove.Add(client);
 
 			//remove from steam
 			SteamGameServer.SendUserDisconnect(client.SteamID);
@@ -537,11 +537,11 @@ namespace Assets.Code.GameLogic.Net
 		{
 			ServerSettingsPacket packet = new ServerSettingsPacket();
 
-			foreach (Client i in Clients)
+			foreach (Client client in Clients)
 			{
-				if (i != null)
+				if (client != null)
 				{
-					i.AddPacket(packet);
+					client.AddPacket(packet);
 				}
 			}
 		}

@@ -31,10 +31,10 @@ namespace Assets.Code.GameLogic.Net.Packets
 
         protected override void deSerialize(ByteStream bytestream)
         {
-            var a = bytestream.GetBitArray();
-            IsSwimming = a[0];
-            IsSprinting = a[1];
-            Rigid = a[2];
+            var bits = bytestream.GetBitArray();
+            IsSwimming = bits[0];
+            IsSprinting = bits[1];
+            Rigid = bits[2];
 
             Rotation = bytestream.GetPosition6B(360 + 1); 
             Position = bytestream.GetPosition6B(255);

@@ -41,9 +41,9 @@ namespace Assets.Code.GameLogic.Net.Packets
 
             Velocity = bytestream.GetPosition6B(50);
 
-            var boolean = bytestream.GetBitArray();
-            RigidControll = boolean[0];
-            Stunned = boolean[1];
+            var bits = bytestream.GetBitArray();
+            RigidControll = bits[0];
+            Stunned = bits[1];
         }
 
         public override void Execute()

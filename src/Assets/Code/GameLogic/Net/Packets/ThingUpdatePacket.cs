@@ -42,13 +42,13 @@ namespace Assets.Code.GameLogic.Net.Packets
 			// 255. y uses 32767/255 ≈ 128.5 and is signed, so it spans about -255 to 255. For
 			// example, x = 100 becomes 25700 and decodes to 100.0. The truncation loses up to
 			// 1/257 per axis.
-			float x = ushort.MaxValue / 255f;
-			float y = short.MaxValue / 255f;
+			float xzScale = ushort.MaxValue / 255f;
+			float yScale = short.MaxValue / 255f;
 
 			bytestream.AddShort(id);
-			bytestream.AddShort((int)(position.x * x));
-			bytestream.AddShort((int)(position.y * y));
-			bytestream.AddShort((int)(position.z * x));
+			bytestream.AddShort((int)(position.x * xzScale));
+			bytestream.AddShort((int)(position.y * yScale));
+			bytestream.AddShort((int)(position.z * xzScale));
 			bytestream.AddPosition6UB(rotation, 360);
 			bytestream.AddBitArray(new BitArray(new bool[] { IsSwimming, IsSprinting, IsDead }));
 		}
@@ -56,9 +56,9 @@ namespace Assets.Code.GameLogic.Net.Packets
 		public override void Deserialize(ByteStream bytestream)
 		{
 			this.id = bytestream.GetShort();
-			float x = ushort.MaxValue / 255f;
-			float y = short.MaxValue / 255f;
-			this.position = new Vector3((float)bytestream.GetUnsignedShort() / x, (float)bytestream.GetShort() / y, (float)bytestream.GetUnsignedShort() / x);
+			float xzScale = ushort.MaxValue / 255f;
+			float yScale = short.MaxValue / 255f;
+			this.position = new Vector3((float)bytestream.GetUnsignedShort() / xzScale, (float)bytestream.GetShort() / yScale, (float)bytestream.GetUnsignedShort() / xzScale);
 			this.rotation = bytestream.GetPosition6UB(360);
 
 			BitArray bits = bytestream.GetBitArray();
