@@ -16,7 +16,7 @@ namespace Assets.Code.GameLogic.Net
             if (packet is Packets.PacketForServer)
                 ((Packets.PacketForServer)packet).Execute(_client);
             else
-                throw new NotImplementedException("" + packet.GetType().Name);
+                throw new NotImplementedException(packet.GetType().Name);
         }
     }
 }

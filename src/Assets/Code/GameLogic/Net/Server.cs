@@ -144,7 +144,7 @@ namespace Assets.Code.GameLogic.Net
 
 			// If this fails, Awake returns early. ServerID keeps its default, no UPnP mapping is
 			// made, and FixedUpdate never pumps Steam callbacks.
-			m_bInitialized = GameServer.Init( 0, (ushort)8766, (ushort)ServerSettings.Instance[ServerSettings.I.TCP_PORT], (ushort)ServerSettings.Instance[ServerSettings.I.UDP_STEAM_PORT], eMode, AutoSerializedAsset<GameConfig>.Asset.Version);
+			m_bInitialized = GameServer.Init( 0, 8766, (ushort)ServerSettings.Instance[ServerSettings.I.TCP_PORT], (ushort)ServerSettings.Instance[ServerSettings.I.UDP_STEAM_PORT], eMode, AutoSerializedAsset<GameConfig>.Asset.Version);
 			if ( m_bInitialized == false )
 			{
 				Debug.Log("SteamGameServer_Init call failed");
@@ -397,10 +397,7 @@ namespace Assets.Code.GameLogic.Net
 					// sent only after WasUpdate is set, and ClearUpdate resets that flag.
 					if (thing.WasUpdate || thing is LivingEntity)
 					{
-						Packets.ThingUpdatePacket packet = null;
-
-						packet = new Packets.ThingUpdatePacket(thing);
-						_UDPBroadcaster.SendPacket(packet);
+						_UDPBroadcaster.SendPacket(new Packets.ThingUpdatePacket(thing));
 
 						thing.ClearUpdate();
 					}

@@ -21,12 +21,11 @@ namespace Assets.Code.GameLogic.Net.Packets
         {
             RunOnUnity.RunFrame(() =>
             {
-                foreach (var i in Map.Instance.ActiveThings)
+                foreach (var thing in Map.Instance.ActiveThings)
                 {
-                    if (i != null && !(i is GameLogic.Things.Crabs.KingScepter))
+                    if (thing != null && !(thing is GameLogic.Things.Crabs.KingScepter))
                     {
-                        ThingInitPacket c = new ThingInitPacket(i);
-                        client.AddPacket(c);
+                        client.AddPacket(new ThingInitPacket(thing));
                     }
                 }
                 client.HasLoadedMap = true;

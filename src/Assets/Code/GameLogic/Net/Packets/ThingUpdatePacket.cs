@@ -58,7 +58,7 @@ namespace Assets.Code.GameLogic.Net.Packets
 			this.id = bytestream.GetShort();
 			float xzScale = ushort.MaxValue / 255f;
 			float yScale = short.MaxValue / 255f;
-			this.position = new Vector3((float)bytestream.GetUnsignedShort() / xzScale, (float)bytestream.GetShort() / yScale, (float)bytestream.GetUnsignedShort() / xzScale);
+			this.position = new Vector3(bytestream.GetUnsignedShort() / xzScale, bytestream.GetShort() / yScale, bytestream.GetUnsignedShort() / xzScale);
 			this.rotation = bytestream.GetPosition6UB(360);
 
 			BitArray bits = bytestream.GetBitArray();
