@@ -58,7 +58,7 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
                 for (var i = 0; i < View.thingsIn.Count; i++)
                 {
                     var thing = View.thingsIn[i] as LivingEntity;
-                    if(CanEatThisTing(thing))
+                    if(CanEatThisThing(thing))
                     {
                         TargetToEat = thing;
                         return;
@@ -67,7 +67,7 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
             }
         }
 
-        protected virtual bool CanEatThisTing(LivingEntity thing)
+        protected virtual bool CanEatThisThing(LivingEntity thing)
         {
             if(thing == null)
                 return false;

@@ -23,7 +23,7 @@ namespace Assets.Code.GameLogic.Things.Abilities.Extensions.Passives
                   
                     // Started on Map so the coroutine keeps running even if this component is
                     // disabled.
-                    Map.Instance.StartCoroutine(Poision(thing as LivingEntity,3f, e, f * value));
+                    Map.Instance.StartCoroutine(Poison(thing as LivingEntity,3f, e, f * value));
                 }
             };
 
@@ -40,7 +40,7 @@ namespace Assets.Code.GameLogic.Things.Abilities.Extensions.Passives
         /// Spreads damage over ticks; 5 ticks over 3s deal damage/5 every 0.6s, and stop once the
         /// target dies or either entity is gone.
         /// </summary>
-        IEnumerator Poision(LivingEntity thing,float duration, LivingEntity livingEntity, float damage, int ticks = 5)
+        IEnumerator Poison(LivingEntity thing,float duration, LivingEntity livingEntity, float damage, int ticks = 5)
         {
             for (int i = 0; i < ticks; i++)
             {
