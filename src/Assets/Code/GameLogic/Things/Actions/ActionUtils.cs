@@ -28,18 +28,18 @@ namespace Assets.Code.GameLogic.Things.Actions
 		/// sides; the out joint is always assigned. Both Bitten lists get one entry per call, so a
 		/// repeated bite adds a duplicate.
 		/// </summary>
-		public static void CreateBiteJoint(LivingEntity bitter, ActiveThing bittenThing, Eater _eater, List<ActiveThing> Bitten, out HingeJoint _joint)
+		public static void CreateBiteJoint(LivingEntity biter, ActiveThing bittenThing, Eater _eater, List<ActiveThing> Bitten, out HingeJoint _joint)
 		{
 			Bitten.Add(bittenThing);
-			bittenThing.Bitten.Add(bitter);
+			bittenThing.Bitten.Add(biter);
 			// In simulation mode a fish bites from its neck body, so the hinge goes there and the
 			// neck is rejoined to the fish body with a new character joint.
-			if (bitter is Fish && JsonMonoSingleton<Gameplay, Gameplay.B, Gameplay.S, Gameplay.I, Gameplay.F>.Instance.GameMode == Gameplay.Mode.Simulation)
+			if (biter is Fish && JsonMonoSingleton<Gameplay, Gameplay.B, Gameplay.S, Gameplay.I, Gameplay.F>.Instance.GameMode == Gameplay.Mode.Simulation)
 			{
-				Fish fish = bitter as Fish;
+				Fish fish = biter as Fish;
 				_joint = fish.NeckRigidbody.gameObject.AddComponent<HingeJoint>();
 				_joint.autoConfigureConnectedAnchor = false;
-				HitResult hitResult = GetHitResult(bitter, bittenThing, _eater);
+				HitResult hitResult = GetHitResult(biter, bittenThing, _eater);
 				_joint.anchor = hitResult.anchor;
 				_joint.connectedAnchor = hitResult.connectedAnchor;
 				_joint.axis = new Vector3(0.1f, 1f, 0.1f);
@@ -47,8 +47,8 @@ namespace Assets.Code.GameLogic.Things.Actions
 				JointLimits limits = _joint.limits;
 				// Swing limits shrink as BiteThickness rises: thickness 0 allows plus or minus 45
 				// degrees, 0.5 allows 22.5, and 1 locks the hinge.
-				limits.min = -45f * (1f - bitter.BiteThickness);
-				limits.max = 45f * (1f - bitter.BiteThickness);
+				limits.min = -45f * (1f - biter.BiteThickness);
+				limits.max = 45f * (1f - biter.BiteThickness);
 				_joint.limits = limits;
 				// The joint never breaks from force, so the bite ends only through the coroutine
 				// or an explicit joint destroy.
@@ -63,43 +63,43 @@ namespace Assets.Code.GameLogic.Things.Actions
 			}
 			else
 			{
-				_joint = bitter.gameObject.AddComponent<HingeJoint>();
+				_joint = biter.gameObject.AddComponent<HingeJoint>();
 				_joint.autoConfigureConnectedAnchor = false;
-				HitResult hitResult2 = GetHitResult(bitter, bittenThing, _eater);
-				_joint.anchor = hitResult2.anchor;
-				_joint.connectedAnchor = hitResult2.connectedAnchor;
+				HitResult hitResult = GetHitResult(biter, bittenThing, _eater);
+				_joint.anchor = hitResult.anchor;
+				_joint.connectedAnchor = hitResult.connectedAnchor;
 				_joint.axis = new Vector3(0.1f, 1f, 0.1f);
 				_joint.useLimits = true;
-				JointLimits limits2 = _joint.limits;
-				limits2.min = -45f * (1f - bitter.BiteThickness);
-				limits2.max = 45f * (1f - bitter.BiteThickness);
-				_joint.limits = limits2;
+				JointLimits limits = _joint.limits;
+				limits.min = -45f * (1f - biter.BiteThickness);
+				limits.max = 45f * (1f - biter.BiteThickness);
+				_joint.limits = limits;
 				_joint.breakForce = float.PositiveInfinity;
 				_joint.connectedBody = bittenThing.rigidbody;
 				if (bittenThing is LivingEntity)
 				{
 					// The blood effect is spawned only when the joint is destroyed, and only if
 					// both sides still exist by then.
-					bitter.OnDestroyJoint = delegate
+					biter.OnDestroyJoint = delegate
 					{
-						if (bittenThing != null && bitter != null)
+						if (bittenThing != null && biter != null)
 						{
-							GameObject gameObject = Monosingleton<GFX>.Instance.Spawn("BloodOP", bittenThing.transform.position + hitResult2.connectedAnchor, Quaternion.identity);
+							GameObject gameObject = Monosingleton<GFX>.Instance.Spawn("BloodOP", bittenThing.transform.position + hitResult.connectedAnchor, Quaternion.identity);
 							gameObject.transform.parent = bittenThing.transform;
-							if (hitResult2.niceHit)
+							if (hitResult.niceHit)
 							{
-								gameObject.transform.localPosition = hitResult2.connectedAnchor;
+								gameObject.transform.localPosition = hitResult.connectedAnchor;
 							}
 							else
 							{
 								// On a fallback hit the anchor can lie outside the victim's
 								// surface, so the blood is pulled halfway toward its centre.
-								gameObject.transform.localPosition = hitResult2.connectedAnchor * 0.5f;
+								gameObject.transform.localPosition = hitResult.connectedAnchor * 0.5f;
 							}
 							// Blood grows with the size ratio: an equal-sized biter gives scale
 							// 1.5, one half the victim's size gives 1.25.
-							gameObject.transform.localScale = Vector3.one * (1f + bitter.Scale / bittenThing.Scale * 0.5f);
-							gameObject.transform.rotation = Quaternion.LookRotation(bitter.transform.position + hitResult2.anchor - (bittenThing.transform.position + hitResult2.connectedAnchor));
+							gameObject.transform.localScale = Vector3.one * (1f + biter.Scale / bittenThing.Scale * 0.5f);
+							gameObject.transform.rotation = Quaternion.LookRotation(biter.transform.position + hitResult.anchor - (bittenThing.transform.position + hitResult.connectedAnchor));
 						}
 					};
 				}
@@ -107,50 +107,50 @@ namespace Assets.Code.GameLogic.Things.Actions
 			if (bittenThing is LivingEntity)
 			{
 				LivingEntity livingEntity = bittenThing as LivingEntity;
-				livingEntity.WoundDecals?.AddProjector((bittenThing.transform.position - _eater.transform.position).normalized, _eater.transform.position, _eater.transform.lossyScale * _eater.Radius * Random.Range(0.5f, 0.9f), bitter.transform.up);
+				livingEntity.WoundDecals?.AddProjector((bittenThing.transform.position - _eater.transform.position).normalized, _eater.transform.position, _eater.transform.lossyScale * _eater.Radius * Random.Range(0.5f, 0.9f), biter.transform.up);
 			}
 			// Resetting mouth strength stops a second bite in the same frame of mouth animation.
-			bitter.MouthStrenght = 0f;
+			biter.MouthStrenght = 0f;
 			// The pair must not collide while jointed or the physics solver pushes them apart; the
 			// break handler turns collision back on.
-			Physics.IgnoreCollision(bitter.GetComponent<Collider>(), bittenThing.GetComponent<Collider>());
-			bitter.OnBreakForce += delegate
+			Physics.IgnoreCollision(biter.GetComponent<Collider>(), bittenThing.GetComponent<Collider>());
+			biter.OnBreakForce += delegate
 			{
-				if (bitter != null)
+				if (biter != null)
 				{
 					Bitten.Remove(bittenThing);
 				}
 				if (bittenThing != null)
 				{
-					bittenThing.Bitten.Remove(bitter);
+					bittenThing.Bitten.Remove(biter);
 				}
 				// This runs even if the biter is already destroyed, where the
-				// bitter.bittenCoroutine access throws a null reference.
-				if (bitter.bittenCoroutine != null)
+				// biter.bittenCoroutine access throws a null reference.
+				if (biter.bittenCoroutine != null)
 				{
-					Map.Instance.StopCoroutine(bitter.bittenCoroutine);
+					Map.Instance.StopCoroutine(biter.bittenCoroutine);
 				}
-				Monosingleton<Audiomanager>.Instance.PlaySoundEffect("Hit3", bitter.Position, 0.3f);
-				bitter.TargetRotation = bitter.transform.rotation;
-				Physics.IgnoreCollision(bitter.GetComponent<Collider>(), bittenThing.GetComponent<Collider>(), ignore: false);
+				Monosingleton<Audiomanager>.Instance.PlaySoundEffect("Hit3", biter.Position, 0.3f);
+				biter.TargetRotation = biter.transform.rotation;
+				Physics.IgnoreCollision(biter.GetComponent<Collider>(), bittenThing.GetComponent<Collider>(), ignore: false);
 			};
-			LivingEntity livingEntity2 = bittenThing as LivingEntity;
-			if (livingEntity2 != null)
+			LivingEntity bittenEntity = bittenThing as LivingEntity;
+			if (bittenEntity != null)
 			{
-				livingEntity2.CurrentSpeed *= 0.5f;
+				bittenEntity.CurrentSpeed *= 0.5f;
 			}
 			// The release timer is skipped only when the biter is driven remotely and the target
 			// is food or dead; the remote side then ends the bite.
-			if ((!(bittenThing is Food) && !bittenThing.Dead) || !bitter.IsContolledExternaly)
+			if ((!(bittenThing is Food) && !bittenThing.Dead) || !biter.IsContolledExternaly)
 			{
-				if (bitter.bittenCoroutine != null)
+				if (biter.bittenCoroutine != null)
 				{
-					Map.Instance.StopCoroutine(bitter.bittenCoroutine);
+					Map.Instance.StopCoroutine(biter.bittenCoroutine);
 				}
 				// The bite is released after 3 seconds; any earlier timer is stopped first so only
 				// one is running.
-				bitter.bittenCoroutine = bitter.DestroyBite(3f);
-				Map.Instance.StartCoroutine(bitter.bittenCoroutine);
+				biter.bittenCoroutine = biter.DestroyBite(3f);
+				Map.Instance.StartCoroutine(biter.bittenCoroutine);
 			}
 		}
 
@@ -158,16 +158,16 @@ namespace Assets.Code.GameLogic.Things.Actions
 		/// Works out the joint anchors in each body's local, unscaled space: the biter's anchor is
 		/// the eater point, and the victim's is a point on its collider when a ray finds it.
 		/// </summary>
-		public static HitResult GetHitResult(LivingEntity bitter, ActiveThing bittenThing, Eater _eater)
+		public static HitResult GetHitResult(LivingEntity biter, ActiveThing bittenThing, Eater _eater)
 		{
 			HitResult result = default(HitResult);
-			Vector3 position = bitter.transform.position;
-			Vector3 position2 = bittenThing.transform.position;
-			Vector3 position3 = _eater.transform.position;
-			result.anchor = Quaternion.Inverse(bitter.transform.rotation) * (position3 - position) / bitter.Scale;
+			Vector3 biterPosition = biter.transform.position;
+			Vector3 bittenPosition = bittenThing.transform.position;
+			Vector3 eaterPosition = _eater.transform.position;
+			result.anchor = Quaternion.Inverse(biter.transform.rotation) * (eaterPosition - biterPosition) / biter.Scale;
 			// The ray starts one offset behind the eater, away from the victim, and is cast toward
 			// it over 20 units on layer mask 1024 (layer 10 only).
-			RaycastHit[] array = Physics.RaycastAll(position3 - (position2 - position3), position2 - position3, 20f, 1024);
+			RaycastHit[] array = Physics.RaycastAll(eaterPosition - (bittenPosition - eaterPosition), bittenPosition - eaterPosition, 20f, 1024);
 			foreach (RaycastHit raycastHit in array)
 			{
 				if (raycastHit.collider.attachedRigidbody == bittenThing.rigidbody)
@@ -175,13 +175,13 @@ namespace Assets.Code.GameLogic.Things.Actions
 					result.niceHit = true;
 					// The contact point is moved 10 percent toward the centre so the anchor sits
 					// just inside the surface.
-					result.connectedAnchor = Quaternion.Inverse(bittenThing.transform.rotation) * ((raycastHit.point - position2) * 0.9f) / bittenThing.Scale;
+					result.connectedAnchor = Quaternion.Inverse(bittenThing.transform.rotation) * ((raycastHit.point - bittenPosition) * 0.9f) / bittenThing.Scale;
 					break;
 				}
 			}
 			if (!result.niceHit)
 			{
-				result.connectedAnchor = Quaternion.Inverse(bittenThing.transform.rotation) * (position3 - position2) / bittenThing.Scale;
+				result.connectedAnchor = Quaternion.Inverse(bittenThing.transform.rotation) * (eaterPosition - bittenPosition) / bittenThing.Scale;
 				float magnitude = result.connectedAnchor.magnitude;
 				result.connectedAnchor = result.connectedAnchor.normalized;
 				// Fallback: the direction is pushed 0.3 sideways away from x = 0 before the

@@ -158,9 +158,9 @@ namespace Assets.Code.GameLogic.Things.Crabs
 			{
                 if (IsSwimming)
                 {
-                    float pelmetChance = 0.8f * Gameplay.Speed * CurrentSpeed;
-                    LegTime += pelmetChance;
-                    rigidbody.AddRelativeForce(GoVector * (pelmetChance) / 2, ForceMode.VelocityChange);
+                    float stride = 0.8f * Gameplay.Speed * CurrentSpeed;
+                    LegTime += stride;
+                    rigidbody.AddRelativeForce(GoVector * (stride) / 2, ForceMode.VelocityChange);
                     // A sprint is one jump costing 0.6 energy, after which sprinting resets until
                     // it is set again.
                     if (IsSprinting&&Energy>0.6f)

@@ -12,8 +12,8 @@ namespace Assets.Code.GameLogic.Things.Group {
     public class LivingEntityGroup : MonoBehaviour {
         public const int MAX = 7;
         public static void CreateGroup( LivingEntity f1, LivingEntity f2 ) {
-            var _GameObject = new GameObject( "Group" );
-            var g = _GameObject.AddComponent<LivingEntityGroup>();
+            var groupObject = new GameObject( "Group" );
+            var g = groupObject.AddComponent<LivingEntityGroup>();
             g.AddLivingEntity( f1 );
             g.AddLivingEntity( f2 );
         }
@@ -71,7 +71,7 @@ namespace Assets.Code.GameLogic.Things.Group {
             if ( f == Leader ) {
                 // Sorts ascending by Scale so Last() is the largest member; this reorders the
                 // member list.
-                _LivingEntityes.Sort( ( LivingEntity, LivingEntity1 ) => LivingEntity.Scale.CompareTo( LivingEntity1.Scale ) );
+                _LivingEntityes.Sort( ( a, b ) => a.Scale.CompareTo( b.Scale ) );
                 Leader = _LivingEntityes.Last();
 
             }
@@ -92,11 +92,11 @@ namespace Assets.Code.GameLogic.Things.Group {
             var nulls = false;
             var dead = false;
             for ( var i = 0; i < _LivingEntityes.Count; i++ ) {
-                var LivingEntity = _LivingEntityes[ i ];
-                if ( LivingEntity != null ) {
-                    Direction += LivingEntity.Forward;
-                    Center += LivingEntity.Position;
-                    if ( LivingEntity.Dead ) {
+                var member = _LivingEntityes[ i ];
+                if ( member != null ) {
+                    Direction += member.Forward;
+                    Center += member.Position;
+                    if ( member.Dead ) {
                         dead = true;
                     }
                 }
@@ -127,9 +127,9 @@ namespace Assets.Code.GameLogic.Things.Group {
             }
             else {
                 if ( !PermanentLeader ) {
-                    var LivingEntity = _LivingEntityes[ SingleTestPTR ];
-                    if ( LivingEntity != null && LivingEntity.Scale > Leader.Scale ) {
-                        Leader = LivingEntity;
+                    var member = _LivingEntityes[ SingleTestPTR ];
+                    if ( member != null && member.Scale > Leader.Scale ) {
+                        Leader = member;
                     }
                 }
                 SingleTestPTR++;

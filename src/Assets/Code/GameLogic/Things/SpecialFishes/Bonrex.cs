@@ -27,12 +27,12 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
 
             if (Random.Range(0f, 100f) < 40)
             {
-                Vector3 Angle3 = TargetRotation.eulerAngles;
+                Vector3 euler = TargetRotation.eulerAngles;
 
                 // The turn mixes a random yaw of up to 30 degrees with a look toward Home. The
                 // homeward weight is 0.3 minus RoamStrenght.
                 TargetRotation =
-                    Quaternion.Lerp(TargetRotation, Quaternion.Lerp(Quaternion.Euler(Angle3.x + Random.Range(-2f, 2f), Angle3.y + Random.Range(-30f, 30f), Angle3.z), Quaternion.LookRotation(Home - Position + Vector3.forward), 0.3f - RoamStrenght), 0.5f);
+                    Quaternion.Lerp(TargetRotation, Quaternion.Lerp(Quaternion.Euler(euler.x + Random.Range(-2f, 2f), euler.y + Random.Range(-30f, 30f), euler.z), Quaternion.LookRotation(Home - Position + Vector3.forward), 0.3f - RoamStrenght), 0.5f);
             }
 
             if (IsSwimming && Random.Range(0f, 100f) < 10)
@@ -45,8 +45,8 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
             {
                 if (state == State.SeekingFood || state == State.Idle)
                 {
-                    Vector3 Angle = TargetRotation.eulerAngles;
-                    TargetRotation = Quaternion.Euler(new Vector3(15, Angle.y, 0));
+                    Vector3 euler = TargetRotation.eulerAngles;
+                    TargetRotation = Quaternion.Euler(new Vector3(15, euler.y, 0));
                 }
             }
         }

@@ -40,13 +40,13 @@ namespace Assets.Code.GameLogic.Things.Abilities.Extensions.Passives
         /// Spreads damage over ticks; 5 ticks over 3s deal damage/5 every 0.6s, and stop once the
         /// target dies or either entity is gone.
         /// </summary>
-        IEnumerator Poison(LivingEntity thing,float duration, LivingEntity livingEntity, float damage, int ticks = 5)
+        IEnumerator Poison(LivingEntity target,float duration, LivingEntity attacker, float damage, int ticks = 5)
         {
             for (int i = 0; i < ticks; i++)
             {
                 yield return new WaitForSeconds(duration / ticks);
-                if (thing != null && livingEntity != null && !thing.Dead)
-                    livingEntity.DealDamage(thing, damage/ticks);
+                if (target != null && attacker != null && !target.Dead)
+                    attacker.DealDamage(target, damage/ticks);
             }
         }
 

@@ -43,13 +43,13 @@ namespace Assets.Code.GameLogic.Things.Abilities.Extensions.Passives
                 }
 
                 // && binds tighter than ||, so this is (up or down) and right, or else left alone.
-                var b = (Physics.Raycast(e.Position, e.transform.up, 1f, 1 << 8) ||
+                var nearCover = (Physics.Raycast(e.Position, e.transform.up, 1f, 1 << 8) ||
                         Physics.Raycast(e.Position, -e.transform.up, 1f, 1 << 8))
                         &&
                         Physics.Raycast(e.Position, e.transform.right, 1f, 1 << 8) ||
                         Physics.Raycast(e.Position, -e.transform.right, 1f, 1 << 8);
 
-                if (b)
+                if (nearCover)
                 {
 
                     // Charges over 10 seconds; the fade starts past 0.5 and full invisibility

@@ -15,9 +15,9 @@ namespace Assets.Code.GameLogic.Things.Abilities.Extensions.Passives
             var baseDamage = e.DamageStat;
             var baseAttackSpeed = e.AttackSpeed;
 
-            e.OnDealDamage += (f, t) =>
+            e.OnDealDamage += (thing, f) =>
             {
-                if (f is LivingEntity)
+                if (thing is LivingEntity)
                 {
                     e.PassiveValue += .2f;
                 }

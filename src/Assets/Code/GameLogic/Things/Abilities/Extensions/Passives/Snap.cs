@@ -24,15 +24,15 @@ namespace Assets.Code.GameLogic.Things.Abilities.Extensions.Passives
 
             e.OnFixedUpdate += f =>
             {
-                var b = false;
+                var charging = false;
                 if (e.Action != null && e.Action is Bite && e.Action.IsCharging())
                 {
-                    b = true;
+                    charging = true;
                 }
 
                 // Builds slowly while charging and fades six times faster after, both scaled by
                 // attack speed.
-                e.PassiveValue = Mathf.Lerp(e.PassiveValue, b ? 1 : 0, (b ? f / 2 : f*3) * e.AttackSpeed);
+                e.PassiveValue = Mathf.Lerp(e.PassiveValue, charging ? 1 : 0, (charging ? f / 2 : f*3) * e.AttackSpeed);
                 e.DamageStat = baseDamage + baseDamage*e.PassiveValue*MaxBonusDamage;
             };
         }
