@@ -32,9 +32,8 @@ namespace Assets.Code.GameLogic.Things.Crabs
         {
             if (Group != null && !(Attacker is Shark))
             {
-                foreach (var friend in Group.LivingEntityes)
+                foreach (var entity in Group.LivingEntityes)
                 {
-                    var entity = friend as LivingEntity;
                     if (entity == null) continue;
                     // && binds tighter than ||, so this reads (killing and target is not Food) or
                     // externally controlled.

@@ -26,9 +26,8 @@ namespace Assets.Code.GameLogic.Things.Crabs
         {
             if (Group != null && !(Attacker is Shark))
             {
-                foreach (var friend in Group.LivingEntityes)
+                foreach (var entity in Group.LivingEntityes)
                 {
-                    var entity = friend as LivingEntity;
                     if (entity == null) continue;
                     // && binds tighter than ||: members hunting a non-Food target, or controlled
                     // externally, are skipped.

@@ -42,7 +42,7 @@ namespace Assets.Code.GameLogic.Things.Extensions
         void Start()
         {
             // Create the decals and get the component
-            m_DecalsInstance = Instantiate<DS_SkinnedDecals>(MaterialManager.Asset.WoundPrefabs[0] as DS_SkinnedDecals);
+            m_DecalsInstance = Instantiate<DS_SkinnedDecals>(MaterialManager.Asset.WoundPrefabs[0]);
             m_DecalsInstance.transform.parent = transform;
             m_DecalsInstance.transform.localPosition = Vector3.zero;
             m_DecalsInstance.transform.localRotation = Quaternion.identity;

@@ -74,7 +74,7 @@ namespace Assets.Code.GameLogic.Things.Extensions
             returnable[2] = spatter;
             e.WoundDecals = spatter;
 
-            var sprintBoost = (Instantiate(SprintBoostPrefab.gameObject) as GameObject).GetComponent<SprintBoostRenderer>();
+            var sprintBoost = Instantiate(SprintBoostPrefab.gameObject).GetComponent<SprintBoostRenderer>();
             sprintBoost.transform.parent = a.transform;
             sprintBoost.transform.localScale = Vector3.one;
             sprintBoost.transform.localRotation = Quaternion.identity;

@@ -78,7 +78,7 @@ namespace Assets.Code.GameLogic.Things.Abilities.Extensions.Passives
                         {
                             if (detailRenderers[i].BaseMaterial != null)
                             {
-                                detailRenderers[i].Renderer.material = GetCamoMat(detailRenderers[i].BaseMaterial, (int)10);
+                                detailRenderers[i].Renderer.material = GetCamoMat(detailRenderers[i].BaseMaterial, 10);
                                 detailRenderers[i].Renderer.shadowCastingMode = ShadowCastingMode.Off;
                             }
 
