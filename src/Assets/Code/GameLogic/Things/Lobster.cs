@@ -459,10 +459,8 @@ namespace Assets.Code.GameLogic.Things
 		{
 			if (this.Group != null && !(Attacker is Things.SpecialFishes.Shark))
 			{
-				foreach (LivingEntity entity in this.Group.LivingEntityes)
+				foreach (LivingEntity entityInGroup in this.Group.LivingEntityes)
 				{
-					LivingEntity entityInGroup = entity;
-					
 					if (entityInGroup == null || (entityInGroup.state == State.Killing && !(entityInGroup.TargetToEat is Assets.Code.Things.Food)) || entityInGroup.IsContolledExternaly)
 					{
 						continue;

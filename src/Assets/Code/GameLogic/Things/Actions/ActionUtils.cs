@@ -167,8 +167,7 @@ namespace Assets.Code.GameLogic.Things.Actions
 			result.anchor = Quaternion.Inverse(biter.transform.rotation) * (eaterPosition - biterPosition) / biter.Scale;
 			// The ray starts one offset behind the eater, away from the victim, and is cast toward
 			// it over 20 units on layer mask 1024 (layer 10 only).
-			RaycastHit[] array = Physics.RaycastAll(eaterPosition - (bittenPosition - eaterPosition), bittenPosition - eaterPosition, 20f, 1024);
-			foreach (RaycastHit raycastHit in array)
+			foreach (RaycastHit raycastHit in Physics.RaycastAll(eaterPosition - (bittenPosition - eaterPosition), bittenPosition - eaterPosition, 20f, 1024))
 			{
 				if (raycastHit.collider.attachedRigidbody == bittenThing.rigidbody)
 				{

@@ -14,8 +14,7 @@ namespace Assets.Code.GameLogic.Things.Actions
 		static ThingActions()
 		{
 			dic = new Dictionary<ThingAction.Type, ThingAction>();
-			ThingAction[] array = Resources.LoadAll<ThingAction>("ThingActions");
-			foreach (ThingAction thingAction in array)
+			foreach (ThingAction thingAction in Resources.LoadAll<ThingAction>("ThingActions"))
 			{
 				dic.Add(thingAction._Type, thingAction);
 			}
