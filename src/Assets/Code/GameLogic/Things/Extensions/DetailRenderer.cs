@@ -74,14 +74,14 @@ namespace Assets.Code.GameLogic.Things.Extensions
             returnable[2] = spatter;
             e.WoundDecals = spatter;
 
-            var sprintBoost = Instantiate(SprintBoostPrefab.gameObject).GetComponent<SprintBoostRenderer>();
-            sprintBoost.transform.parent = a.transform;
-            sprintBoost.transform.localScale = Vector3.one;
-            sprintBoost.transform.localRotation = Quaternion.identity;
-            sprintBoost.transform.localPosition = Vector3.zero;
-            sprintBoost.HD = true;
-            returnable[3] = sprintBoost;
-            e.SprintRender = sprintBoost;
+            var m_SprintBoostDecal = Instantiate(SprintBoostPrefab.gameObject).GetComponent<SprintBoostRenderer>();
+            m_SprintBoostDecal.transform.parent = a.transform;
+            m_SprintBoostDecal.transform.localScale = Vector3.one;
+            m_SprintBoostDecal.transform.localRotation = Quaternion.identity;
+            m_SprintBoostDecal.transform.localPosition = Vector3.zero;
+            m_SprintBoostDecal.HD = true;
+            returnable[3] = m_SprintBoostDecal;
+            e.SprintRender = m_SprintBoostDecal;
 
             return returnable;
         }
