@@ -74,7 +74,7 @@ namespace Assets.Code.GameLogic.Things.Extensions
             returnable[2] = spatter;
             e.WoundDecals = spatter;
 
-            var m_SprintBoostDecal = (Instantiate(SprintBoostPrefab.gameObject) as GameObject).GetComponent<SprintBoostRenderer>();
+            var m_SprintBoostDecal = Instantiate(SprintBoostPrefab.gameObject).GetComponent<SprintBoostRenderer>();
             m_SprintBoostDecal.transform.parent = a.transform;
             m_SprintBoostDecal.transform.localScale = Vector3.one;
             m_SprintBoostDecal.transform.localRotation = Quaternion.identity;
