@@ -60,7 +60,7 @@ public class EggSphere : ActiveThing
                 Entity.transform.parent = Map.Instance.Root.transform;
                 if (Entity is Fish)
                 {
-                    ((Fish)Entity).Home = transform.position;
+                    Entity.Home = transform.position;
                 }
                 _entity.Stunned = false;
                 // Released creatures go under Map.Instance.Root. A Fish also gets the egg's

@@ -1459,7 +1459,7 @@ namespace Assets.Code
 			// The count is rarity × map fish amount × multiplier. A boss adds 1, so a boss can
 			// still appear at zero rarity. The lowest difficulty scales by 0.75, and difficulty 7
 			// and up scales by 1.25.
-			return ((!IsBoss) ? 0 : 1) + (float)rarity * Map.Instance.FishAmount * multiplier;
+			return ((!IsBoss) ? 0 : 1) + rarity * Map.Instance.FishAmount * multiplier;
 		}
 
 		protected override void RecalculatePositionUpdate()

@@ -65,7 +65,7 @@ namespace Assets.Code.Things.Extensions
                         }
                         if (_customMaterial == null)
                         {
-                            _customMaterial = Object.Instantiate(_defaultMaterial) as Material;
+                            _customMaterial = Object.Instantiate(_defaultMaterial);
                             _defaultSlide = _defaultMaterial.GetFloat("_vieckoSlide");
                             _defaultOffset = _defaultMaterial.GetVector("_duhovkaOffset");
                             _defaultScale = _defaultMaterial.GetFloat("_eyeScale");
