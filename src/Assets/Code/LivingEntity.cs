@@ -739,7 +739,7 @@ namespace Assets.Code
 						{
 							EatTarget();
 						}
-						else if ((int)GameplayConfig.Instance.Difficulty >= 7)
+						else if (GameplayConfig.Instance.Difficulty >= GameLogic.UI.Settings.Gameplay.Difficult.Hard)
 						{
 							state = State.SeekingFood;
 						}
@@ -1448,11 +1448,11 @@ namespace Assets.Code
 			// On a server, predators and herbivores each use their own amount setting. Otherwise
 			// the multiplier starts at 1.
 			float multiplier = Server.Active ? ((!(this is Predator)) ? ServerConfig.Instance[ServerSettings.F.HebivoreAmount] : ServerConfig.Instance[ServerSettings.F.PredatorAmount]) : 1f;
-			if ((int)GameplayConfig.Instance.Difficulty == 0)
+			if (GameplayConfig.Instance.Difficulty == GameLogic.UI.Settings.Gameplay.Difficult.Kids)
 			{
 				multiplier *= 0.75f;
 			}
-			else if ((int)GameplayConfig.Instance.Difficulty >= 7)
+			else if (GameplayConfig.Instance.Difficulty >= GameLogic.UI.Settings.Gameplay.Difficult.Hard)
 			{
 				multiplier *= 1.25f;
 			}

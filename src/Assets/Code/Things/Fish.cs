@@ -92,7 +92,7 @@ namespace Assets.Code.Things
                 max = 10;
                 TotalSpeedModfier = 1f;
             }
-            if ((int) JsonMonoSingleton<Gameplay, Gameplay.B, Gameplay.S, Gameplay.I, Gameplay.F>.Instance.Difficulty >= 7)
+            if (JsonMonoSingleton<Gameplay, Gameplay.B, Gameplay.S, Gameplay.I, Gameplay.F>.Instance.Difficulty >= Gameplay.Difficult.Hard)
             {
                 min = 4;
                 max = 12.5f;
