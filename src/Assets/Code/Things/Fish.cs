@@ -385,14 +385,14 @@ namespace Assets.Code.Things
                             {
                                 LivingEntityGroup.CreateGroup(this, fish);
                             }
-                            else if (fish.Group.LivingEntityes.Count < 7)
+                            else if (fish.Group.LivingEntityes.Count < LivingEntityGroup.MAX)
                             {
                                 fish.Group.AddLivingEntity(this);
                             }
                         }
                         else
                         {
-                            if (fish.Group != null && fish.Group.LivingEntityes.Count + Group.LivingEntityes.Count <= 7)
+                            if (fish.Group != null && fish.Group.LivingEntityes.Count + Group.LivingEntityes.Count <= LivingEntityGroup.MAX)
                                 LivingEntityGroup.MergeGroups(Group, fish.Group);
                         }
 
