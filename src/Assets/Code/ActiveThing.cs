@@ -279,10 +279,9 @@ namespace Assets.Code
 
         public virtual void Grow(float damage)
         {
-            float diff = damage;
-            Scale += diff;
+            Scale += damage;
 			if (OnGrow != null)
-            	OnGrow(diff);
+            	OnGrow(damage);
 
         }
 

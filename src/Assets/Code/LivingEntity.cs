@@ -1477,11 +1477,10 @@ namespace Assets.Code
 		{
 			if (Server.Active)
 			{
-				ServerChatPacket serverChatPacket = new ServerChatPacket();
-				serverChatPacket.id = ID;
-				serverChatPacket.message = s;
-				serverChatPacket.name = base.name;
-				ServerChatPacket packet = serverChatPacket;
+				ServerChatPacket packet = new ServerChatPacket();
+				packet.id = ID;
+				packet.message = s;
+				packet.name = base.name;
 				List<Client> clients = Server.Instance.Clients;
 				for (int i = 0; i < clients.Count; i++)
 				{

@@ -59,8 +59,8 @@ namespace Assets.Code.Things
 			{
 				BonusValue = 0;
 				foreach (Food e in SplitsInto)
-				{					Food ne = e;
-					if (ne.transform.parent == transform)
+				{
+					if (e.transform.parent == transform)
 					{
 						BonusValue += Mathf.Abs(e.BonusValue);
 					}

@@ -16,12 +16,11 @@ namespace Assets.Code.Things.SpecialFishes
             // 10% chance to end the search early.
             if (TargetToEat == null && Random.Range(0f, 100f) > 95 && Branch != null)
             {
-                foreach (ActiveThing fish in Branch.ObjectsVisible)
+                foreach (ActiveThing thing in Branch.ObjectsVisible)
                 {
                     if (Random.Range(0f, 100f) > 90)
                         break;
 
-                    ActiveThing thing = fish;
                     if (thing != null && thing != this && thing is LivingEntity)
                     {
                         LivingEntity le = thing as LivingEntity;
