@@ -100,9 +100,9 @@ namespace Assets.Code
         /// Worked number: scale 1 and HealthStat 1 give 0.12 + 0.33 = 0.45; scale 2 gives 0.12 +
         /// 1.32 = 1.44. Max health grows with the square of scale.
         /// </summary>
-        public static float CalculateMaxHP(float _scale, float HealthStat)
+        public static float CalculateMaxHP(float scale, float healthStat)
         {
-            return (0.12f + _scale*_scale*0.33f)*HealthStat;
+            return (0.12f + scale*scale*0.33f)*healthStat;
         }
 
         public virtual float Scale
@@ -277,11 +277,11 @@ namespace Assets.Code
         }
 
 
-        public virtual void Grow(float damage)
+        public virtual void Grow(float amount)
         {
-            Scale += damage;
+            Scale += amount;
 			if (OnGrow != null)
-            	OnGrow(damage);
+            	OnGrow(amount);
 
         }
 

@@ -863,9 +863,9 @@ namespace Assets.Code
 			}
 		}
 
-		public override void Grow(float damage)
+		public override void Grow(float amount)
 		{
-			base.Grow(damage);
+			base.Grow(amount);
 		}
 
 		protected void OnDisable()
@@ -1005,14 +1005,14 @@ namespace Assets.Code
 		{
 		}
 
-		private IEnumerator _stun(float Time)
+		private IEnumerator _stun(float time)
 		{
 			Stunned = true;
 			if (OnStun != null)
 			{
-				OnStun(Time);
+				OnStun(time);
 			}
-			yield return new WaitForSeconds(Time);
+			yield return new WaitForSeconds(time);
 			TargetRotation = base.transform.localRotation;
 			Stunned = false;
 		}

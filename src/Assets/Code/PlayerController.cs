@@ -352,11 +352,11 @@ namespace Assets.Code
             }
         }
 
-        public void Grow(float damage)
+        public void Grow(float amount)
         {
             // Shows growth as a percentage with one decimal, rounded down. For example, 0.01234
             // shows as "+1.2".
-            BonusROOT.Instance.Show(Color.green, "+" + ((int)(damage * 1000)) / 10f);
+            BonusROOT.Instance.Show(Color.green, "+" + ((int)(amount * 1000)) / 10f);
         }
 
         public void DealDamage(ActiveThing thing, float damage)
