@@ -15,7 +15,7 @@ public class Tail : MonoBehaviour
     public float strenght = 0.75f;
     public int memory = 10;
     private Quaternion Default;
-    private Quaternion[] Positions;
+    private Quaternion[] Rotations;
     private float Lerp;
 
     void Start()
@@ -30,14 +30,14 @@ public class Tail : MonoBehaviour
 
     void OnEnable()
     {
-        if (Positions == null)
+        if (Rotations == null)
         {
             // The array is sized once, so changing memory after the first enable breaks indexing.
-            Positions = new Quaternion[memory];
+            Rotations = new Quaternion[memory];
         }
         for (int i = 0; i < memory; i++)
         {
-            Positions[i] = transform.rotation;
+            Rotations[i] = transform.rotation;
         }
     }
 
@@ -48,9 +48,9 @@ public class Tail : MonoBehaviour
             var self = transform.rotation;
             Push();
             // Slot 0 takes the pre-blend rotation, and the oldest slot drives the blend.
-            Positions[0] = self;
+            Rotations[0] = self;
 
-            transform.rotation = Quaternion.Lerp(self, Quaternion.RotateTowards(self, Positions[memory - 1], MaxDegree), strenght);
+            transform.rotation = Quaternion.Lerp(self, Quaternion.RotateTowards(self, Rotations[memory - 1], MaxDegree), strenght);
         }
     }
 
@@ -58,7 +58,7 @@ public class Tail : MonoBehaviour
     {
         for (int i = memory - 1; i >= 1; i--)
         {
-            Positions[i] = Positions[i - 1];
+            Rotations[i] = Rotations[i - 1];
         }
     }
 }

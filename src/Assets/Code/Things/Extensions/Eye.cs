@@ -106,12 +106,12 @@ namespace Assets.Code.Things.Extensions
             else
             {
                 var target = Quaternion.Euler(defaultEulers + new Vector3(0, 0, Main.Anger * 45));
-                var EulersNew = Quaternion.Lerp(transform.localRotation, target, Time.deltaTime * 5);
+                var rotationNew = Quaternion.Lerp(transform.localRotation, target, Time.deltaTime * 5);
                 // Rotation is written only while over 1 degree from its target, which avoids tiny
                 // transform writes at rest.
                 if (Quaternion.Angle(rotation, target) > 1)
                 {
-                    transform.localRotation = rotation = EulersNew;
+                    transform.localRotation = rotation = rotationNew;
                 }
 
                 var scaleNew = Vector3.Lerp(transform.localScale, NormalScale(), Time.deltaTime*5);
