@@ -79,27 +79,27 @@ namespace Assets.Code.Things
         {
             min = 1;
             max = 5;
-            TotalSpeedModfier = .8f;
+            TotalSpeedModifier = .8f;
             if (JsonMonoSingleton<Gameplay, Gameplay.B, Gameplay.S, Gameplay.I, Gameplay.F>.Instance.Difficulty == Gameplay.Difficult.Harmonic)
             {
                 min = .5f;
                 max = 3f;
-                TotalSpeedModfier = .5f;
+                TotalSpeedModifier = .5f;
             }
             if (JsonMonoSingleton<Gameplay, Gameplay.B, Gameplay.S, Gameplay.I, Gameplay.F>.Instance.Difficulty == Gameplay.Difficult.Normal)
             {
                 min = 2;
                 max = 10;
-                TotalSpeedModfier = 1f;
+                TotalSpeedModifier = 1f;
             }
             if (JsonMonoSingleton<Gameplay, Gameplay.B, Gameplay.S, Gameplay.I, Gameplay.F>.Instance.Difficulty >= Gameplay.Difficult.Hard)
             {
                 min = 4;
                 max = 12.5f;
-                TotalSpeedModfier = 1.2f;
+                TotalSpeedModifier = 1.2f;
             }
         }
-        private float TotalSpeedModfier = 1;
+        private float TotalSpeedModifier = 1;
         protected override void Update()
         {
             base.Update();
@@ -343,7 +343,7 @@ namespace Assets.Code.Things
             {
                 // Sprinting multiplies thrust by 5 × (0.2 + Energy) and drains that same amount
                 // from Energy, so thrust falls as energy runs out.
-                float speedModify = DragBoost*0.0043f*Gameplay.Speed*CurrentSpeed*(IsSprinting ? 5*(.2f + Energy) : 1)*TotalSpeedModfier;
+                float speedModify = DragBoost*0.0043f*Gameplay.Speed*CurrentSpeed*(IsSprinting ? 5*(.2f + Energy) : 1)*TotalSpeedModifier;
                 if (IsSprinting)
                 {
                     Energy -= speedModify;

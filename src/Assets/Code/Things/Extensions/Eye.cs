@@ -33,7 +33,7 @@ namespace Assets.Code.Things.Extensions
             {
                 // Eyes run at quality above 1, at start and on later changes.
                 enabled = Graphics.Quality > 1;
-                Graphics.OnQualityChange += ReQualtiy;
+                Graphics.OnQualityChange += ReQuality;
 
                 defaultEulers = transform.localEulerAngles;
                 // Main is used here before the null check below it.
@@ -83,14 +83,14 @@ namespace Assets.Code.Things.Extensions
             }
         }
 
-        private void ReQualtiy(int obj)
+        private void ReQuality(int quality)
         {
-            enabled = obj > 1;
+            enabled = quality > 1;
         }
 
         private void OnDestroy()
         {
-            Graphics.OnQualityChange -= ReQualtiy;
+            Graphics.OnQualityChange -= ReQuality;
             if (materialIsMine && _customMaterial != null)
             {
                 Destroy(_customMaterial);
