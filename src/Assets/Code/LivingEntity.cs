@@ -739,7 +739,7 @@ namespace Assets.Code
 						{
 							EatTarget();
 						}
-						else if ((int)GameplayConfig.Instance.Difficulty >= 7)
+						else if (GameplayConfig.Instance.Difficulty >= GameLogic.UI.Settings.Gameplay.Difficult.Hard)
 						{
 							state = State.SeekingFood;
 						}
@@ -863,9 +863,9 @@ namespace Assets.Code
 			}
 		}
 
-		public override void Grow(float damage)
+		public override void Grow(float amount)
 		{
-			base.Grow(damage);
+			base.Grow(amount);
 		}
 
 		protected void OnDisable()
@@ -1005,14 +1005,14 @@ namespace Assets.Code
 		{
 		}
 
-		private IEnumerator _stun(float Time)
+		private IEnumerator _stun(float time)
 		{
 			Stunned = true;
 			if (OnStun != null)
 			{
-				OnStun(Time);
+				OnStun(time);
 			}
-			yield return new WaitForSeconds(Time);
+			yield return new WaitForSeconds(time);
 			TargetRotation = base.transform.localRotation;
 			Stunned = false;
 		}
@@ -1448,18 +1448,18 @@ namespace Assets.Code
 			// On a server, predators and herbivores each use their own amount setting. Otherwise
 			// the multiplier starts at 1.
 			float multiplier = Server.Active ? ((!(this is Predator)) ? ServerConfig.Instance[ServerSettings.F.HebivoreAmount] : ServerConfig.Instance[ServerSettings.F.PredatorAmount]) : 1f;
-			if ((int)GameplayConfig.Instance.Difficulty == 0)
+			if (GameplayConfig.Instance.Difficulty == GameLogic.UI.Settings.Gameplay.Difficult.Kids)
 			{
 				multiplier *= 0.75f;
 			}
-			else if ((int)GameplayConfig.Instance.Difficulty >= 7)
+			else if (GameplayConfig.Instance.Difficulty >= GameLogic.UI.Settings.Gameplay.Difficult.Hard)
 			{
 				multiplier *= 1.25f;
 			}
 			// The count is rarity × map fish amount × multiplier. A boss adds 1, so a boss can
 			// still appear at zero rarity. The lowest difficulty scales by 0.75, and difficulty 7
 			// and up scales by 1.25.
-			return ((!IsBoss) ? 0 : 1) + (float)rarity * Map.Instance.FishAmount * multiplier;
+			return ((!IsBoss) ? 0 : 1) + rarity * Map.Instance.FishAmount * multiplier;
 		}
 
 		protected override void RecalculatePositionUpdate()
@@ -1477,11 +1477,10 @@ namespace Assets.Code
 		{
 			if (Server.Active)
 			{
-				ServerChatPacket serverChatPacket = new ServerChatPacket();
-				serverChatPacket.id = ID;
-				serverChatPacket.message = s;
-				serverChatPacket.name = base.name;
-				ServerChatPacket packet = serverChatPacket;
+				ServerChatPacket packet = new ServerChatPacket();
+				packet.id = ID;
+				packet.message = s;
+				packet.name = base.name;
 				List<Client> clients = Server.Instance.Clients;
 				for (int i = 0; i < clients.Count; i++)
 				{

@@ -33,7 +33,7 @@ namespace Assets.Code.Things.Extensions
             {
                 // Eyes run at quality above 1, at start and on later changes.
                 enabled = Graphics.Quality > 1;
-                Graphics.OnQualityChange += ReQualtiy;
+                Graphics.OnQualityChange += ReQuality;
 
                 defaultEulers = transform.localEulerAngles;
                 // Main is used here before the null check below it.
@@ -65,7 +65,7 @@ namespace Assets.Code.Things.Extensions
                         }
                         if (_customMaterial == null)
                         {
-                            _customMaterial = Object.Instantiate(_defaultMaterial) as Material;
+                            _customMaterial = Object.Instantiate(_defaultMaterial);
                             _defaultSlide = _defaultMaterial.GetFloat("_vieckoSlide");
                             _defaultOffset = _defaultMaterial.GetVector("_duhovkaOffset");
                             _defaultScale = _defaultMaterial.GetFloat("_eyeScale");
@@ -83,14 +83,14 @@ namespace Assets.Code.Things.Extensions
             }
         }
 
-        private void ReQualtiy(int obj)
+        private void ReQuality(int quality)
         {
-            enabled = obj > 1;
+            enabled = quality > 1;
         }
 
         private void OnDestroy()
         {
-            Graphics.OnQualityChange -= ReQualtiy;
+            Graphics.OnQualityChange -= ReQuality;
             if (materialIsMine && _customMaterial != null)
             {
                 Destroy(_customMaterial);
@@ -106,12 +106,12 @@ namespace Assets.Code.Things.Extensions
             else
             {
                 var target = Quaternion.Euler(defaultEulers + new Vector3(0, 0, Main.Anger * 45));
-                var EulersNew = Quaternion.Lerp(transform.localRotation, target, Time.deltaTime * 5);
+                var rotationNew = Quaternion.Lerp(transform.localRotation, target, Time.deltaTime * 5);
                 // Rotation is written only while over 1 degree from its target, which avoids tiny
                 // transform writes at rest.
                 if (Quaternion.Angle(rotation, target) > 1)
                 {
-                    transform.localRotation = rotation = EulersNew;
+                    transform.localRotation = rotation = rotationNew;
                 }
 
                 var scaleNew = Vector3.Lerp(transform.localScale, NormalScale(), Time.deltaTime*5);
