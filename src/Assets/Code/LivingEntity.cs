@@ -958,7 +958,7 @@ namespace Assets.Code
 					}
 					// The body is turned halfway toward the target before the joint is made, so
 					// the joint anchors facing the bitten thing.
-					rigidbody.MoveRotation(Quaternion.Lerp(base.transform.rotation, Quaternion.LookRotation(thing.transform.position - base.transform.position, base.transform.up), 0.5f));
+					rigidbody.MoveRotation(Quaternion.Lerp(transform.rotation, Quaternion.LookRotation(thing.transform.position - transform.position, transform.up), 0.5f));
 					BittenInto = thing;
 					ActionUtils.CreateBiteJoint(this, thing, _eater, Bitten, out _joint);
 					if (this is Fish)
@@ -1013,7 +1013,7 @@ namespace Assets.Code
 				OnStun(time);
 			}
 			yield return new WaitForSeconds(time);
-			TargetRotation = base.transform.localRotation;
+			TargetRotation = transform.localRotation;
 			Stunned = false;
 		}
 
@@ -1037,7 +1037,7 @@ namespace Assets.Code
 					Monosingleton<Audiomanager>.Instance.PlaySoundEffect("Hit3", Position, 0.3f);
 				}
 				DestroyJoint();
-				TargetRotation = base.transform.rotation;
+				TargetRotation = transform.rotation;
 			}
 		}
 
@@ -1137,14 +1137,14 @@ namespace Assets.Code
 			base.Awake();
 			// Clone suffixes are removed so every instance of a prefab shares one FishAmountList
 			// key.
-			base.name = base.name.Replace("(Clone)", string.Empty);
+			name = name.Replace("(Clone)", string.Empty);
 			_eater = GetComponentInChildren<Eater>();
-			if (!FishAmountList.ContainsKey(base.name))
+			if (!FishAmountList.ContainsKey(name))
 			{
-				FishAmountList.Add(base.name, 0);
+				FishAmountList.Add(name, 0);
 			}
-			FishAmountList[base.name]++;
-			Swim = base.gameObject.AddComponent<AudioSource>();
+			FishAmountList[name]++;
+			Swim = gameObject.AddComponent<AudioSource>();
 			Swim.clip = Resources.Load<AudioClip>("Audio/Swim");
 			Swim.loop = true;
 			Swim.spatialBlend = 1f;
@@ -1188,11 +1188,11 @@ namespace Assets.Code
 			base.OnDestroy();
 			// If the name was never counted, for example because it changed after Awake, it is
 			// seeded at 1 so the decrement leaves it at 0.
-			if (!FishAmountList.ContainsKey(base.name))
+			if (!FishAmountList.ContainsKey(name))
 			{
-				FishAmountList.Add(base.name, 1);
+				FishAmountList.Add(name, 1);
 			}
-			FishAmountList[base.name]--;
+			FishAmountList[name]--;
 			if (Nest != null)
 			{
 				Nest.Owners.Remove(this);
@@ -1401,14 +1401,14 @@ namespace Assets.Code
 				if (Action == null && !Stunned)
 				{
 					Action = ThingActions.Spawn(t);
-					Action.transform.parent = base.transform;
+					Action.transform.parent = transform;
 					Action.transform.localRotation = Quaternion.identity;
 					Action.transform.localScale = Vector3.one * 0.66f;
 					Action.Thing = this;
 					Action.transform.localPosition = Vector3.zero;
 					// The action is placed a third of the scale ahead of the centre, near the
 					// mouth.
-					Action.transform.position += base.transform.forward * Scale * 0.33f;
+					Action.transform.position += transform.forward * Scale * 0.33f;
 					Action.gameObject.SetActive(true);
 					if (IsMyPlayer)
 					{
@@ -1480,7 +1480,7 @@ namespace Assets.Code
 				ServerChatPacket packet = new ServerChatPacket();
 				packet.id = ID;
 				packet.message = s;
-				packet.name = base.name;
+				packet.name = name;
 				List<Client> clients = Server.Instance.Clients;
 				for (int i = 0; i < clients.Count; i++)
 				{
@@ -1495,13 +1495,13 @@ namespace Assets.Code
 			}
 			if (ChatInterfaces.Instance != null)
 			{
-				ChatInterfaces.Instance.AddMessage("^c9959" + base.name + ":^c9959 " + s);
+				ChatInterfaces.Instance.AddMessage("^c9959" + name + ":^c9959 " + s);
 			}
 			Bubble bubble = ((GameObject)UnityEngine.Object.Instantiate(Resources.Load("Chat/Bubble"))).GetComponent<Bubble>();
 			bubble.Text = s;
-			bubble.velocity = base.transform.forward * 5f;
+			bubble.velocity = transform.forward * 5f;
 			bubble.transform.localScale = Vector3.zero;
-			Vector3 position = base.transform.position;
+			Vector3 position = transform.position;
 			if (_eater != null)
 			{
 				position = _eater.transform.position;
