@@ -374,7 +374,7 @@ namespace Assets.Code
             // integer. Larger hits show whole percent.
             if (damage < 0.04)
             {
-                BonusROOT.Instance.Show((Color.red + Color.yellow) / 2, string.Empty + (damage * 100).ToString("F1"), thing, true);
+                BonusROOT.Instance.Show((Color.red + Color.yellow) / 2, (damage * 100).ToString("F1"), thing, true);
             }
             else BonusROOT.Instance.Show((Color.red + Color.yellow) / 2, string.Empty + (int)(damage * 100), thing, true);
         }

@@ -348,10 +348,10 @@ namespace Assets.Code.UI.Extensions
 
             // Damage and HP are multiplied by 100 so they show as whole numbers.
             float damage = LivingEntity.CalculateDamage(livingEntity.MinSize) * 100 * livingEntity.DamageStat;
-            this.DMG.text = damage.ToString("0") + string.Empty;
+            this.DMG.text = damage.ToString("0");
 
             float hp = (ActiveThing.CalculateMaxHP(livingEntity.MinSize, livingEntity.HealthStat) * 100);
-            this.HP.text = hp.ToString("0") + string.Empty;
+            this.HP.text = hp.ToString("0");
 
             // The previous large preview is cleared before a new one is made; Destroy is deferred,
             // so the loop sees every child.

@@ -111,15 +111,15 @@ namespace Assets.Code.GameLogic.UI.Extensions
             _size10.text    = (_entity.MinSize + 1.35f).ToString("0.0") + "m";
 
             // Damage and HP are scaled by 100 and rounded to whole numbers for display.
-            _damage1.text   = (LivingEntity.CalculateDamage(_entity.MinSize )* 100*_entity.DamageStat).ToString("0")  + string.Empty;
-            _damage3.text   = (LivingEntity.CalculateDamage(_entity.MinSize + 0.3f) * 100*_entity.DamageStat).ToString("0") + string.Empty;
-            _damage5.text   = (LivingEntity.CalculateDamage(_entity.MinSize + 0.6f) * 100*_entity.DamageStat).ToString("0") + string.Empty;
-            _damage10.text  = (LivingEntity.CalculateDamage(_entity.MinSize + 1.35f) * 100*_entity.DamageStat).ToString("0") + string.Empty;
+            _damage1.text   = (LivingEntity.CalculateDamage(_entity.MinSize )* 100*_entity.DamageStat).ToString("0");
+            _damage3.text   = (LivingEntity.CalculateDamage(_entity.MinSize + 0.3f) * 100*_entity.DamageStat).ToString("0");
+            _damage5.text   = (LivingEntity.CalculateDamage(_entity.MinSize + 0.6f) * 100*_entity.DamageStat).ToString("0");
+            _damage10.text  = (LivingEntity.CalculateDamage(_entity.MinSize + 1.35f) * 100*_entity.DamageStat).ToString("0");
 
-            _hp1.text       = (ActiveThing.CalculateMaxHP(_entity.MinSize, _entity.HealthStat) * 100).ToString("0") + string.Empty;
-            _hp3.text       = (ActiveThing.CalculateMaxHP(_entity.MinSize + 0.3f, _entity.HealthStat) * 100).ToString("0.") + string.Empty;
-            _hp5.text       = (ActiveThing.CalculateMaxHP(_entity.MinSize + 0.6f, _entity.HealthStat) * 100).ToString("0") + string.Empty;
-            _hp10.text      = (ActiveThing.CalculateMaxHP(_entity.MinSize + 1.35f, _entity.HealthStat) * 100).ToString("0") + string.Empty;
+            _hp1.text       = (ActiveThing.CalculateMaxHP(_entity.MinSize, _entity.HealthStat) * 100).ToString("0");
+            _hp3.text       = (ActiveThing.CalculateMaxHP(_entity.MinSize + 0.3f, _entity.HealthStat) * 100).ToString("0.");
+            _hp5.text       = (ActiveThing.CalculateMaxHP(_entity.MinSize + 0.6f, _entity.HealthStat) * 100).ToString("0");
+            _hp10.text      = (ActiveThing.CalculateMaxHP(_entity.MinSize + 1.35f, _entity.HealthStat) * 100).ToString("0");
 
             // Each ability slot may be empty; it then shows "none" with no text or icon.
             if (_entity.Passive != null)
